@@ -1,0 +1,8 @@
+namespace cyriLia.Certificati
+{
+  public enum ChooseTypes
+  {
+    Region,
+    Asl
+  }
+}

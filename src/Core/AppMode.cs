@@ -1,0 +1,8 @@
+namespace cyriLia.Certificati.Core
+{
+  public enum AppMode
+  {
+    Default = 0,
+    SingleCall = 1
+  }
+}

@@ -1,0 +1,9 @@
+namespace cyriLia.Certificati.Core
+{
+  public enum NetworkStatus
+  {
+    NotReachable,
+    ReachableViaCarrierDataNetwork,
+    ReachableViaWiFiNetwork
+  }
+}

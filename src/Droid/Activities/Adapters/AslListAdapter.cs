@@ -1,0 +1,24 @@
+using System.Collections.ObjectModel;
+using Android.App;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using cyriLia.Certificati.Core.Model;
+
+namespace cyriLia.Certificati.Droid.Activities.Adapters
+{
+    class AslListAdapter : BaseListAdapter<Asl>
+    {
+        public AslListAdapter(Activity context, ObservableCollection<Asl> items) :
+            base(context, items)
+        { }
+
+        protected override View OnGetView(View convertView, Asl item, ViewGroup parent, int position)
+        {
+            View view = convertView ?? Context.LayoutInflater.Inflate(Android.Resource.Layout.SimpleListItem1, null);
+            view.FindViewById<TextView>(Android.Resource.Id.Text1).Text = item.DescrizioneAsl;
+
+            return view;
+        }
+    }
+}

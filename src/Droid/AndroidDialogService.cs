@@ -1,0 +1,60 @@
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+
+namespace cyriLia.Certificati.Droid
+{
+	public class AndroidDialogService : IDialogService, IDeviceService
+	{
+		#region IDialogService implementation
+
+		public Task<MessagingResult> Ask (string title, string message, string button1, string button2)
+		{
+			IApplicationWorkflow applicationWorkflow = ApplicationController.Current.GetService<IApplicationWorkflow> ();
+			AndroidApplicationWorkflow workflow = applicationWorkflow as AndroidApplicationWorkflow;
+
+			if (string.IsNullOrEmpty (message)) {
+				message = title;
+				title = "";
+			}
+
+			var tcs = new TaskCompletionSource<MessagingResult> ();
+			ApplicationController.Current.GetService<IDispatcherService> ().Dispatch (
+				() => {
+					new AlertDialog.Builder ((Context)workflow.CurrentActivity)
+					.SetTitle (title)
+					.SetMessage (message)
+					.SetNegativeButton (button1, delegate {
+						tcs.TrySetResult (MessagingResult.Button1);
+					})
+					.SetPositiveButton (button2, delegate {
+						tcs.TrySetResult (MessagingResult.Button2);
+					})
+					.Show ();
+				}      
+			);
+
+			return tcs.Task;
+		}
+
+		public Task<MessagingResult> Inform(string title, string message, string buttonText)
+		{
+			IApplicationWorkflow applicationWorkflow = ApplicationController.Current.GetService<IApplicationWorkflow>();
+			AndroidApplicationWorkflow workflow = applicationWorkflow as AndroidApplicationWorkflow;
+
+			var tcs = new TaskCompletionSource<MessagingResult>();
+			ApplicationController.Current.GetService<IDispatcherService>().Dispatch(
+				() => {
+					new AlertDialog.Builder((Context)workflow.CurrentActivity)
+					.SetTitle(title)
+					.SetMessage(message)
+					.SetNeutralButton(buttonText, delegate { tcs.TrySetResult(MessagingResult.Button1); })
+					.Show();
+				}
+			);
+			return tcs.Task;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,44 @@
+using Android.App;
+using Android.OS;
+using Android.Webkit;
+using Android.Widget;
+using cyriLia.Certificati.Core.ViewModels;
+
+namespace cyriLia.Certificati.Droid
+{
+    [Activity(Label = "Condizioni d'Uso")]
+    public class UsageRightsActivity : Activities.ActivityBase<UsageRightsViewModel>
+    {
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+            this.SetContentView(Resource.Layout.activity_usagerights);
+            //Disabilito il back button per questa activity
+            DisableBackButton();
+            var acceptButton = this.FindViewById<Button>(Resource.Id.accept_button);
+            var noAcceptButton = this.FindViewById<Button>(Resource.Id.no_accept_button);
+            var UsageRightsWebView = this.FindViewById<WebView>(Resource.Id.UsageRightsWebView);
+            UsageRightsWebView.Settings.DefaultTextEncodingName = "UTF-8";
+
+            acceptButton.Click += delegate
+            {
+                ViewModel.Accept();
+            };
+            noAcceptButton.Click += delegate
+            {
+                ViewModel.Deny();
+            };
+            RegisterObserver(
+                vm => vm.UsageRightText,
+            (
+                () =>
+                {
+                    UsageRightsWebView.LoadData(ViewModel.UsageRightText, "text/html; charset=utf-8", "utf-8");
+                })
+            );
+            ViewModel.Callback = this.GetNavigationArgument<ICallbackListener<bool?>>(Pages.Arguments.CallbackListener);
+            this.ViewModel.Init();
+        }
+    }
+}

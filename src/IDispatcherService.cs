@@ -1,0 +1,9 @@
+using System;
+
+namespace cyriLia.Certificati
+{
+  public interface IDispatcherService : IDeviceService
+  {
+    void Dispatch(Action action);
+  }
+}
