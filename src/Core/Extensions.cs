@@ -18,7 +18,7 @@ namespace cyriLia.Certificati.Core
     {
         public static bool ContainsIgnoreCase(this string source, string target)
         {
-            return source.Contains(target, StringComparison.OrdinalIgnoreCase);
+            return Extensions.Contains(source, target, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

@@ -32,12 +32,12 @@ namespace cyriLia.Certificati.Core
                     manifestResourceStream.Close();
 
                     var cert2 = new X509Certificate2(array);
-                    using (var rsaCryptoServiceProvider = (RSACryptoServiceProvider)cert2.PublicKey.Key)
+                    using (var rsa = cert2.GetRSAPublicKey())
                     {
                         // ASCII encoding turns non-ASCII characters into '?'. PKCS#1 v1.5 padding
-                        // (false) limits the input to the key length in bytes minus 11.
+                        // limits the input to the key length in bytes minus 11.
                         var bytes = Encoding.ASCII.GetBytes(textToEncrypt);
-                        encryptedString = Convert.ToBase64String(rsaCryptoServiceProvider.Encrypt(bytes, false));
+                        encryptedString = Convert.ToBase64String(rsa.Encrypt(bytes, RSAEncryptionPadding.Pkcs1));
                     }
                 }
                 catch (Exception ex)

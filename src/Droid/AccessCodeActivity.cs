@@ -22,11 +22,11 @@ namespace cyriLia.Certificati.Droid
             ActionBar.SetDisplayShowHomeEnabled(false);
             ActionBar.SetDisplayHomeAsUpEnabled(false);
             ActionBar.SetHomeButtonEnabled(false);
-            SetContentView(Resource.Layout.activity_accesscode);
+            SetContentView(Resource.Layout.AccessCodeView);
 
             //Recupero componenti della UI e registro eventi
-            this.AccessCodeUnlockText = this.FindViewById<TitleValueBlock>(Resource.Id.AccessCodeUnlockTextView);
-            this.UnlockButton = this.FindViewById<Button>(Resource.Id.unlock_button);
+            this.AccessCodeUnlockText = this.FindViewById<TitleValueBlock>(Resource.Id.AccessCodeUnlockText);
+            this.UnlockButton = this.FindViewById<Button>(Resource.Id.UnlockButton);
             ViewModel.Unlocked += delegate
             {
                 Window.SetSoftInputMode(SoftInput.StateHidden);

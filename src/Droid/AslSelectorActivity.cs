@@ -18,7 +18,7 @@ namespace cyriLia.Certificati.Droid
 		{
 			base.OnCreate (bundle);
 
-			SetContentView (Resource.Layout.asl_selector);
+			SetContentView (Resource.Layout.AslView);
 
 			AslListView = FindViewById<ListView> (Resource.Id.AslListView);
 			AslListView.ItemClick += (sender, e) => {

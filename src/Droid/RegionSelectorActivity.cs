@@ -18,7 +18,7 @@ namespace cyriLia.Certificati.Droid
 		{
 			base.OnCreate (bundle);
 
-			SetContentView (Resource.Layout.region_selector);
+			SetContentView (Resource.Layout.RegionsView);
 
 			RegionsListView = FindViewById<ListView> (Resource.Id.RegionsListView);
 			RegionsListView.ItemClick += (sender, e) => {

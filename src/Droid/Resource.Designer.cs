@@ -426,6 +426,8 @@ namespace cyriLia.Certificati.Droid {
 			
 			public const int donna = 2131099709;
 			
+			public const int icon_light = 2131099766;
+			
 			public const int ic_action_edit = 2131099710;
 			
 			public const int ic_action_list = 2131099711;
@@ -1064,9 +1066,13 @@ namespace cyriLia.Certificati.Droid {
 			
 			public const int CitySearchView = 2131296261;
 			
+			public const int control_lineardetailblock = 2131296296;
+			
 			public const int control_listview_twocolsitem = 2131296262;
 			
 			public const int control_listview_tworowsitem = 2131296263;
+			
+			public const int control_titlevalueblock = 2131296297;
 			
 			public const int custom_dialog = 2131296264;
 			

@@ -16,15 +16,15 @@ namespace cyriLia.Certificati.Droid
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            SetContentView(Resource.Layout.activity_set_access_code);
+            SetContentView(Resource.Layout.SetAccessCodeView);
 
             //Disabilito il back button per questa activity
             DisableBackButton();
 
             //Recupero componenti della UI e registro eventi
-            this.CompletaButton = this.FindViewById<Button>(Resource.Id.complete_button);
-            this.AccessCodeText = this.FindViewById<TitleValueBlock>(Resource.Id.AccessCodeTextBlock);
-            this.AccessCodeConfirmText = this.FindViewById<TitleValueBlock>(Resource.Id.AccessCodeConfirmTextBlock);
+            this.CompletaButton = this.FindViewById<Button>(Resource.Id.CompletaAccessCodeButton);
+            this.AccessCodeText = this.FindViewById<TitleValueBlock>(Resource.Id.SetAccessCodeUnlockText);
+            this.AccessCodeConfirmText = this.FindViewById<TitleValueBlock>(Resource.Id.SetAccessCodeUnlockConfirmText);
 
             this.CompletaButton.Click += delegate (object sender, System.EventArgs e)
             {

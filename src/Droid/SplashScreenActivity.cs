@@ -11,7 +11,7 @@ namespace cyriLia.Certificati.Droid
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            SetContentView(Resource.Layout.activity_splash);
+            SetContentView(Resource.Layout.SplashScreen);
             ReportingCenter.Init(this.ApplicationContext);
             MessagingCenter.Send<object, Practitioner>(ApplicationController.Current, Messages.UserAuthenticated, cyriLia.Certificati.Core.Context.Current.GetCurrentPractitioner());
             new Handler().PostDelayed(() =>

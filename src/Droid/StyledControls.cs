@@ -47,7 +47,7 @@ namespace cyriLia.Certificati.Droid
                 }
 
                 var a = context.ObtainStyledAttributes(attrs, Droid.Resource.Styleable.CustomBlock, 0, 0);
-                string font = a.GetString(Droid.Resource.Styleable.CustomBlock_font);
+                string font = a.GetString(Droid.Resource.Styleable.CustomBlock_FontName);
                 if (!string.IsNullOrEmpty(font))
                 {
                     typefaceToUse = Typeface.CreateFromAsset(global::Android.App.Application.Context.Assets, "Fonts/" + font + ".ttf");
@@ -101,7 +101,7 @@ namespace cyriLia.Certificati.Droid
 		private void Initialize (Context context)
 		{
 			this.Typeface = Theme.ButtonTypeface;
-			this.SetTextColor(Context.Resources.GetColor (Resource.Color.button_text));
+			this.SetTextColor(Context.Resources.GetColor (Resource.Color.button_plain_text));
 		}
 	}
 }

@@ -37,8 +37,8 @@ namespace cyriLia.Certificati.Droid
 
             TitleTextView = FindViewById<TextView>(Resource.Id.TitleTextView);
             ValueTextView = FindViewById<EditText>(Resource.Id.ValueTextView);
-            ToggleView = FindViewById<ToggleButton>(Resource.Id.ToggleView);
-            ToggleViewContainer = FindViewById<LinearLayout>(Resource.Id.ToggleLayout);
+            ToggleView = FindViewById<ToggleButton>(Resource.Id.TitleValue_Toggle);
+            ToggleViewContainer = FindViewById<LinearLayout>(Resource.Id.TitleValue_ToggleContainer);
             ValueTextView.AfterTextChanged += this.HandleAfterTextChanged;
             ValueTextView.FocusChange += delegate (object sender, View.FocusChangeEventArgs e)
             {
@@ -54,7 +54,7 @@ namespace cyriLia.Certificati.Droid
                 var a = context.ObtainStyledAttributes(attrs, Droid.Resource.Styleable.CustomBlock, 0, 0);
                 TitleText = a.GetString(Droid.Resource.Styleable.CustomBlock_TitleText);
                 ValueText = a.GetString(Droid.Resource.Styleable.CustomBlock_ValueText);
-                string type = a.GetString(Droid.Resource.Styleable.CustomBlock_type);
+                string type = a.GetString(Droid.Resource.Styleable.CustomBlock_ValueType);
                 if (!string.IsNullOrEmpty(type) && type.Equals("1"))
                 {
                     ValueTextView.SetRawInputType(InputTypes.ClassText | InputTypes.TextVariationPassword);
@@ -76,7 +76,7 @@ namespace cyriLia.Certificati.Droid
                     };
                 }
 
-                bool isReadOnly = a.GetBoolean(Droid.Resource.Styleable.CustomBlock_isReadOnly, false);
+                bool isReadOnly = a.GetBoolean(Droid.Resource.Styleable.CustomBlock_Readonly, false);
                 if (isReadOnly)
                 {
                     ValueTextView.Enabled = false;

@@ -13,11 +13,11 @@ namespace cyriLia.Certificati.Droid
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            this.SetContentView(Resource.Layout.activity_usagerights);
+            this.SetContentView(Resource.Layout.UsageRightsView);
             //Disabilito il back button per questa activity
             DisableBackButton();
-            var acceptButton = this.FindViewById<Button>(Resource.Id.accept_button);
-            var noAcceptButton = this.FindViewById<Button>(Resource.Id.no_accept_button);
+            var acceptButton = this.FindViewById<Button>(Resource.Id.UsageRightsAcceptButton);
+            var noAcceptButton = this.FindViewById<Button>(Resource.Id.UsageRightsDenyButton);
             var UsageRightsWebView = this.FindViewById<WebView>(Resource.Id.UsageRightsWebView);
             UsageRightsWebView.Settings.DefaultTextEncodingName = "UTF-8";
 

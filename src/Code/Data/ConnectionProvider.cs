@@ -156,7 +156,7 @@ namespace cyriLia.Certificati.Code.Data
 					{
 						tryChangePasswordToArchiveId = false;
 					}
-					else if (ex.Result == SQLite.SQLite3.Result.NotADatabase)
+					else if (ex.Result == SQLite.SQLite3.Result.NonDBFile)
 					{
 						Console.WriteLine ("NonDBFile: "+databasePath);
 						File.Delete (databasePath);

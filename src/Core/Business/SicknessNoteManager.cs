@@ -10,7 +10,6 @@ using System.Security;
 using SQLite;
 using System.Xml.Xsl;
 using cyriLia.Certificati.Code.Data;
-using System.Web.Services.Protocols;
 using cyriLia.Certificati.Core.Data;
 using cyriLia.Certificati.Core.Client;
 

@@ -103,7 +103,7 @@ namespace cyriLia.Certificati.Core.Model
 			try
 			{
 				taxCode = taxCode.ToUpper();
-				var curYear = int.Parse(Core.Client.Extensions.LastChars(DateTime.Now.Year.ToString(), 2));
+				var curYear = int.Parse(Core.Extensions.LastChars(DateTime.Now.Year.ToString(), 2));
 				var validMonth = new Dictionary<string, string>() {
 					{ "A", "01" },{ "B", "02" },{ "C", "03" },{ "D", "04" },{ "E", "05" },{ "H", "06" },
 					{ "L", "07" },{ "M", "08" },{ "P", "09" },{ "R", "10" },{ "S", "11" },{ "T", "12" },

@@ -1,7 +1,5 @@
-using cyriLia.Certificati.Core.Services;
 using System;
 using System.Collections.Generic;
-using SimpleMvvm;
 
 namespace cyriLia.Certificati.Core.ViewModels
 {

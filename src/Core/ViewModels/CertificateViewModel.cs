@@ -1,12 +1,10 @@
 namespace cyriLia.Certificati.Core.ViewModels
 {
-    using SimpleMvvm;
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
     using cyriLia.Certificati.Core.Model;
     using cyriLia.Certificati.Core.Data;
-    using cyriLia.Certificati.Core.Services;
     using cyriLia.Certificati.Core.Business;
 
     public class CertificateViewModel : ViewModelBase

@@ -5,8 +5,6 @@ namespace cyriLia.Certificati.Core.ViewModels
     using System.Text;
     using cyriLia.Certificati.Core.Model;
     using cyriLia.Certificati.Core.Data;
-    using cyriLia.Certificati.Core.Services;
-    using SimpleMvvm;
 
     public class SendMEFViewModel : ViewModelBase
     {

@@ -1,9 +1,7 @@
 namespace cyriLia.Certificati.Core.ViewModels
 {
     using System;
-    using cyriLia.Certificati.Core.Services;
     using Code.Data;
-    using SimpleMvvm;
 
     public class SetAccessCodeViewModel : ViewModelBase
     {

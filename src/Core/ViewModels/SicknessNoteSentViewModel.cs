@@ -315,7 +315,7 @@ namespace cyriLia.Certificati.Core.ViewModels
 
         private ObservableCollection<SicknessNoteItemViewData> InternalLoadFromMef()
         {
-            if(Reachability.InternetConnectionStatus()==RackPower.Plugins.Reachability.ReachabilityStatus.NotReachable)
+            if(Reachability.InternetConnectionStatus()==NetworkStatus.NotReachable)
             {
                 throw new Exception("Connettività assente o limitata. E' impossibile inviare il certificato. Riprovare più tardi.");
             }

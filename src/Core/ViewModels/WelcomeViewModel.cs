@@ -1,11 +1,11 @@
 using System;
 using Xamarin.Auth;
-using Pages = cyriLia.Certificati.Core.ViewModels.Pages;
+using Pages = cyriLia.Certificati.Pages;
 
 
 namespace cyriLia.Certificati.Core.ViewModels
 {
-    using Constants = cyriLia.Certificati.Core.Constants;
+    using Constants = cyriLia.Certificati.Constants;
 
     public partial class WelcomeViewModel : ViewModelBase, ICallbackListener<bool?>
     {
@@ -27,7 +27,7 @@ namespace cyriLia.Certificati.Core.ViewModels
 
             if (!Context.Current.AccountFor(Constants.Slave.Account.CloudServiceName).IsLogged())
             {
-                if(Reachability.InternetConnectionStatus()==RackPower.Plugins.Reachability.ReachabilityStatus.NotReachable)
+                if(Reachability.InternetConnectionStatus()==NetworkStatus.NotReachable)
                 {
                     ErrorMessage = "E' necessario avere una connessione dati disponibile per poter eseguire l'attivazione.";
                     HasError = true; 
@@ -89,7 +89,7 @@ namespace cyriLia.Certificati.Core.ViewModels
                     HasError = false;
 
                     var manager = new cyriLia.Certificati.Core.Business.PractitionerManager();
-                    string personelId = cloudAccount.Properties["practitionerId"].Replace("urn:rete.vendor.example:personnelregistry:personnel:", "");
+                    string personelId = cloudAccount.Properties["practitionerId"].Replace("urn:rete.valvivex.it:personnelregistry:personnel:", "");
 
                     if (manager.Read(personelId) == null)
                         manager.Sync(personelId);
@@ -118,7 +118,7 @@ namespace cyriLia.Certificati.Core.ViewModels
                     HasError = false;
 
                     var manager = new cyriLia.Certificati.Core.Business.PractitionerManager();
-                    string personelId = cloudAccount.Properties["practitionerId"].Replace("urn:rete.vendor.example:personnelregistry:personnel:", "");
+                    string personelId = cloudAccount.Properties["practitionerId"].Replace("urn:rete.valvivex.it:personnelregistry:personnel:", "");
 
                     if (manager.Read(personelId) == null)
                         manager.Sync(personelId);

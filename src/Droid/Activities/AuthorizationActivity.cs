@@ -26,14 +26,14 @@ namespace cyriLia.Certificati.Droid.Activities
         {
             base.OnCreate(bundle);
 
-            SetContentView(Resource.Layout.authorization);
+            SetContentView(Resource.Layout.AuthorizationView);
 
-            UsernameBlock = FindViewById<TitleValueBlock>(Resource.Id.UsernameBlock);
-            PasswordBlock = FindViewById<TitleValueBlock>(Resource.Id.PasswordBlock);
-            PincodeBlock = FindViewById<TitleValueBlock>(Resource.Id.PincodeBlock);
-            CompleteButton = FindViewById<Button>(Resource.Id.autorizzazione_complete);
+            UsernameBlock = FindViewById<TitleValueBlock>(Resource.Id.AuthorizationUsernameBlock);
+            PasswordBlock = FindViewById<TitleValueBlock>(Resource.Id.AuthorizationPasswordBlock);
+            PincodeBlock = FindViewById<TitleValueBlock>(Resource.Id.AuthorizationPincodeBlock);
+            CompleteButton = FindViewById<Button>(Resource.Id.AuthorizationCompleteButton);
             ULSSBox = FindViewById<LinearLayout>(Resource.Id.ULSSBox);
-            ULSSBlock = FindViewById<LinearDetailBlock>(Resource.Id.llsBlock);
+            ULSSBlock = FindViewById<LinearDetailBlock>(Resource.Id.ULSSBlock);
 
             RegisterObserver(vm => vm.Username, () => UsernameBlock.ValueText = ViewModel.Username);
             RegisterObserver(vm => vm.Password, () => PasswordBlock.ValueText = ViewModel.Password);

@@ -5,7 +5,6 @@ using Android.Content.PM;
 using Android.Views;
 using Model = cyriLia.Certificati.Core.Model;
 using ViewModels = cyriLia.Certificati.Core.ViewModels;
-using Controls = cyriLia.Certificati.Droid.Widgets;
 using System.Globalization;
 using Android.Graphics;
 using Android.Widget;
@@ -154,18 +153,18 @@ namespace cyriLia.Certificati.Droid.Activities
             {
                 base.OnCreate(bundle);
 
-                SetContentView(Resource.Layout.ActivityNewSicknessNote);
+                SetContentView(Resource.Layout.CertificateView);
 
-                ReleaseDateBlock = FindViewById<LinearDetailBlock>(Resource.Id.ActivityNewSicknessNote_ReleaseDateBlock);
-                StartDateBlock = FindViewById<LinearDetailBlock>(Resource.Id.ActivityNewSicknessNote_StartDateBlock);
-                EndDateBlock = FindViewById<LinearDetailBlock>(Resource.Id.ActivityNewSicknessNote_EndDateBlock);
-                TypeBlock = FindViewById<LinearDetailBlock>(Resource.Id.ActivityNewSicknessNote_TypeBlock);
-                ProblemBlock = FindViewById<LinearDetailBlock>(Resource.Id.ActivityNewSicknessNote_ProblemBlock);
-                WorkerDataBlock = FindViewById<LinearDetailBlock>(Resource.Id.ActivityNewSicknessNote_WorkerDataBlock);
-                DiagnosisEditView = FindViewById<TextView>(Resource.Id.ActivityNewSicknessNote_DiagnosisEditView);
-                IncentivesBlock = FindViewById<LinearDetailBlock>(Resource.Id.ActivityNewSicknessNote_IncentivesBlock);
-                WorkdayBlock = FindViewById<TitleValueBlock>(Resource.Id.ActivityNewSicknessNote_WorkdayBlock);
-                TraumaBlock = FindViewById<TitleValueBlock>(Resource.Id.ActivityNewSicknessNote_TraumaBlock);
+                ReleaseDateBlock = FindViewById<LinearDetailBlock>(Resource.Id.ReleaseDateBlock);
+                StartDateBlock = FindViewById<LinearDetailBlock>(Resource.Id.StartDateBlock);
+                EndDateBlock = FindViewById<LinearDetailBlock>(Resource.Id.EndDateBlock);
+                TypeBlock = FindViewById<LinearDetailBlock>(Resource.Id.TypeBlock);
+                ProblemBlock = FindViewById<LinearDetailBlock>(Resource.Id.ProblemBlock);
+                WorkerDataBlock = FindViewById<LinearDetailBlock>(Resource.Id.WorkerDataBlock);
+                DiagnosisEditView = FindViewById<TextView>(Resource.Id.DiagnosisEditView);
+                IncentivesBlock = FindViewById<LinearDetailBlock>(Resource.Id.IncentivesBlock);
+                WorkdayBlock = FindViewById<TitleValueBlock>(Resource.Id.WorkdayBlock);
+                TraumaBlock = FindViewById<TitleValueBlock>(Resource.Id.TraumaBlock);
 
                 ReleaseDateBlock.ItemClick += RilasciatoIl_Click;
                 StartDateBlock.ItemClick += AmmalatoDal_Click;
@@ -275,15 +274,15 @@ namespace cyriLia.Certificati.Droid.Activities
                         case (ShowProblems):
                                 b = GetDialogBuilder("Problema da associare al certificato");
 
-                                var linearLayout = LayoutInflater.Inflate(Resource.Layout.PopupProblemSearch, null);
-                                search = linearLayout.FindViewById<SearchView>(Resource.Id.DialogFactorySearch_SearchBy);
+                                var linearLayout = LayoutInflater.Inflate(Resource.Layout.ProblemSearchView, null);
+                                search = linearLayout.FindViewById<SearchView>(Resource.Id.ProblemSearchView);
 
                                 //HACK: to set SearchView native text typeface
                                 var searchPlateId = search.Context.Resources.GetIdentifier("android:id/search_src_text", null, null);
                                 var searchPlate = search.FindViewById<TextView>(searchPlateId);
-                                searchPlate.SetTypeface(Widgets.Theme.TextViewTypeface, TypefaceStyle.Normal);
+                                searchPlate.SetTypeface(Theme.TextViewTypeface, TypefaceStyle.Normal);
 
-                                searchResult = linearLayout.FindViewById<ListView>(Resource.Id.DialogProblemSearch_SearchResult);
+                                searchResult = linearLayout.FindViewById<ListView>(Resource.Id.ProblemListView);
                                 search.QueryTextChange += delegate
                                 {
                                         ViewModels.ProblemSearchViewModel vm = new ViewModels.ProblemSearchViewModel();
@@ -363,7 +362,7 @@ namespace cyriLia.Certificati.Droid.Activities
 
             public override bool OnCreateOptionsMenu(IMenu menu)
             {
-                MenuInflater.Inflate(Resource.Menu.NewSicknessNoteMenu, menu);
+                MenuInflater.Inflate(Resource.Menu.menu_certificate_actions, menu);
                 return base.OnCreateOptionsMenu(menu);
             }
 
@@ -371,7 +370,7 @@ namespace cyriLia.Certificati.Droid.Activities
             {
                 base.OnOptionsItemSelected(item);
 
-                if (item.ItemId == Resource.Id.MenuNewSicknessNote_Send)
+                if (item.ItemId == Resource.Id.action_send)
                 {
                     InputMethodManager keyboard = this.ApplicationContext.GetSystemService(Android.Content.Context.InputMethodService) as InputMethodManager;
                     keyboard.HideSoftInputFromWindow(DiagnosisEditView.WindowToken, 0);

@@ -44,25 +44,25 @@ namespace cyriLia.Certificati.Droid.Activities
 		{
 			base.OnCreate (bundle);
 
-			SetContentView (Resource.Layout.EditPatient);
+			SetContentView (Resource.Layout.EditPatientView);
 
-			SurnameText = FindViewById<TitleValueBlock> (Resource.Id.SurnameText);
-			NameText = FindViewById<TitleValueBlock> (Resource.Id.NameText);
-			TaxCodeText = FindViewById<TitleValueBlock> (Resource.Id.TaxCodeText);
+			SurnameText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditSurnameBlock);
+			NameText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditNameBlock);
+			TaxCodeText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditTaxCodeBlock);
 
-			AddressText = FindViewById<TitleValueBlock> (Resource.Id.AddressText);
-			CityText = FindViewById<TextView> (Resource.Id.CityText);
-			PostalCodeText = FindViewById<TitleValueBlock> (Resource.Id.PostalCodeText);
-			ProvinceText = FindViewById<TitleValueBlock> (Resource.Id.ProvinceText);
+			AddressText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditAddressBlock);
+			CityText = FindViewById<TextView> (Resource.Id.PatientEditComune);
+			PostalCodeText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditCAPBlock);
+			ProvinceText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditProvinciaBlock);
 
-			AvailabilitySurnameText = FindViewById<TitleValueBlock> (Resource.Id.AvailabilitySurnameText);
-			AvailabilityAddressText = FindViewById<TitleValueBlock> (Resource.Id.AvailabilityAddressText);
-			AvailabilityCityText = FindViewById<TextView> (Resource.Id.AvailabilityCityText);
-			AvailabilityPostalCodeText = FindViewById<TitleValueBlock> (Resource.Id.AvailabilityPostalCodeText);
-			AvailabilityProvinceText = FindViewById<TitleValueBlock> (Resource.Id.AvailabilityProvinceText);
+			AvailabilitySurnameText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditSurnameReperibilitaBlock);
+			AvailabilityAddressText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditAddressReperibilitaBlock);
+			AvailabilityCityText = FindViewById<TextView> (Resource.Id.PatientEditComuneReperibilita);
+			AvailabilityPostalCodeText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditCAPReperibilitaBlock);
+			AvailabilityProvinceText = FindViewById<TitleValueBlock> (Resource.Id.PatientEditProvinciaReperibilitaBlock);
 
-			CityNextButton = FindViewById<TextView> (Resource.Id.CityNextButton);
-			AvailabilityCityNextButton = FindViewById<TextView> (Resource.Id.AvailabilityCityNextButton);
+			CityNextButton = FindViewById<TextView> (Resource.Id.EditPatientComuneButton);
+			AvailabilityCityNextButton = FindViewById<TextView> (Resource.Id.EditPatientComuneReperibilitaButton);
 
 			CityText.Click += CitySearch;
 			CityNextButton.Click += CitySearch;
@@ -130,13 +130,13 @@ namespace cyriLia.Certificati.Droid.Activities
 			if (id == EditPatientActivity.ShowCities || id == EditPatientActivity.ShowAvailableCities) {
 				var builder = GetDialogBuilder ("Ricerca città");
 
-				var layout = LayoutInflater.Inflate (Resource.Layout.LayoutSearchCity, null);
-				var search = layout.FindViewById<SearchView> (Resource.Id.ResearchText);
+				var layout = LayoutInflater.Inflate (Resource.Layout.CitySearchView, null);
+				var search = layout.FindViewById<SearchView> (Resource.Id.CitySearchView);
 
 				int searchTextViewId = search.Context.Resources.GetIdentifier ("android:id/search_src_text", null, null);
 				search.FindViewById<TextView> (searchTextViewId).SetTypeface (cyriLia.Certificati.Droid.Theme.TextViewTypeface, TypefaceStyle.Normal);
 
-				var searchResult = layout.FindViewById<ListView> (Resource.Id.ResultList);
+				var searchResult = layout.FindViewById<ListView> (Resource.Id.CityListView);
 
 				search.SetIconifiedByDefault (false);
 
@@ -185,7 +185,7 @@ namespace cyriLia.Certificati.Droid.Activities
 
 		public override bool OnCreateOptionsMenu(IMenu menu)
 		{
-			MenuInflater.Inflate(Resource.Menu.save, menu);
+			MenuInflater.Inflate(Resource.Menu.menu_editpatient_actions, menu);
 
 			return base.OnCreateOptionsMenu (menu);
 		}
@@ -194,7 +194,7 @@ namespace cyriLia.Certificati.Droid.Activities
 		{
 			base.OnOptionsItemSelected (item);
 
-			if (item.ItemId == Resource.Id.SaveId) {
+			if (item.ItemId == Resource.Id.action_accept) {
 				SynchronizeToModel ();
 
 				ViewModel.Commit ();

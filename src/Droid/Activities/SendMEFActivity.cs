@@ -25,7 +25,7 @@ namespace cyriLia.Certificati.Droid.Activities
 		{
 			base.OnCreate (bundle);
 
-			SetContentView (Resource.Layout.SendMef);
+			SetContentView (Resource.Layout.SendMEFView);
 
 			ProtocolLabel = FindViewById<TextView> (Resource.Id.ProtocolLabel);			
 			SendMailButton = FindViewById<Button> (Resource.Id.SendMailButton);			

@@ -49,7 +49,7 @@ namespace cyriLia.Certificati.Droid.Activities
 		{
 			base.OnCreate (bundle);
 
-			SetContentView (Resource.Layout.Settings);
+			SetContentView (Resource.Layout.SettingsView);
 
 			SettingsAccountEsciToggle = FindViewById<ToggleButton> (Resource.Id.SettingsAccountEsciToggle);
 			SettingsDatabaseAzzeraToggle = FindViewById<ToggleButton> (Resource.Id.SettingsDatabaseAzzeraToggle);
@@ -59,7 +59,7 @@ namespace cyriLia.Certificati.Droid.Activities
 			SettingsPasswordText = FindViewById<TextView> (Resource.Id.SettingsPasswordText);
 			SettingsPincodeText = FindViewById<TextView> (Resource.Id.SettingsPincodeText);
 
-			SettingsAccountNameText = FindViewById<TextView> (Resource.Id.SettingsAccountCloudText);
+			SettingsAccountNameText = FindViewById<TextView> (Resource.Id.SettingsAccountNameText);
 
 			ServerTitle = FindViewById<LinearLayout> (Resource.Id.ServerTitle);
 			ServerBox = FindViewById<LinearLayout> (Resource.Id.ServerBox);
@@ -139,7 +139,7 @@ namespace cyriLia.Certificati.Droid.Activities
 
 		public override bool OnOptionsItemSelected(IMenuItem item)
 		{
-			if (item.ItemId == Resource.Id.SaveId)
+			if (item.ItemId == Resource.Id.action_accept)
 			{
 				OnSettingsCompleted();
 			}
@@ -153,7 +153,7 @@ namespace cyriLia.Certificati.Droid.Activities
 
 		public override bool OnCreateOptionsMenu(IMenu menu)
 		{
-			MenuInflater.Inflate(Resource.Menu.save, menu);
+			MenuInflater.Inflate(Resource.Menu.menu_settings_actions, menu);
 
 			return base.OnCreateOptionsMenu(menu);
 		}

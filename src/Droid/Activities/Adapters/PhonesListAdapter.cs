@@ -15,9 +15,9 @@ namespace cyriLia.Certificati.Droid.Activities.Adapters
 
         protected override View OnGetView(View convertView, KeyValuePair<string, string> item, ViewGroup parent, int position)
         {
-            View view = Context.LayoutInflater.Inflate(Resource.Layout.phone_item, null);
-            view.FindViewById<TextView>(Resource.Id.ContactName).Text = item.Key;
-            view.FindViewById<TextView>(Resource.Id.ContactPhoneNumber).Text = item.Value;
+            View view = Context.LayoutInflater.Inflate(Resource.Layout.control_listview_twocolsitem, null);
+            view.FindViewById<TextView>(Resource.Id.PhoneKindLabel).Text = item.Key;
+            view.FindViewById<TextView>(Resource.Id.PhoneLabel).Text = item.Value;
 
             if (view.LayoutParameters != null)
             {

@@ -1,0 +1,9 @@
+namespace cyriLia.Certificati
+{
+  /// <summary>
+  /// Marker of the services that the platform registers with ApplicationController.
+  /// </summary>
+  public interface IDeviceService
+  {
+  }
+}
