@@ -94,7 +94,7 @@ namespace cyriLia.Certificati.Tests
 
         class Dialogs : IDialogService
         {
-            public Task<MessagingResult> Ask(string title, string message, string button1Text, string button2Text) => Task.FromResult(MessagingResult.Button1);
+            public Task<MessagingResult> Ask(string title, string message, string button1Text, string button2Text) => Task.FromResult(MessagingResult.Button2);
             public Task<MessagingResult> Inform(string title, string message, string buttonText) => Task.FromResult(MessagingResult.Button1);
         }
     }

@@ -99,7 +99,7 @@ static class Program
             }
             var now = Environment.TickCount64;
             var next = _looper.NextDueIn();
-            var busy = Dialog.Showing.Any(d => d is ProgressDialog) || (next != null && next < 3000);
+            var busy = Dialogs().Any(d => d is ProgressDialog) || (next != null && next < 3000);
             if (!busy && now - idleSince >= 500 && now - start >= atLeastMillis)
                 return;
         }
@@ -110,7 +110,7 @@ static class Program
         var parts = line.Split(' ', 2);
         var command = parts[0].ToLowerInvariant();
         var rest = parts.Length > 1 ? parts[1].Trim() : "";
-        var dialog = Dialog.Showing.LastOrDefault();
+        var dialog = Dialogs().LastOrDefault();
         switch (command)
         {
             case "help":
@@ -215,11 +215,15 @@ static class Program
 
     static bool Matches(string text, string wanted) => text != null && string.Equals(text.Trim(), wanted, StringComparison.OrdinalIgnoreCase);
 
+    /// <summary>The open dialogs on screen: those of the top activity (the others are behind it).</summary>
+    static List<Dialog> Dialogs() =>
+        Dialog.Showing.Where(d => d.Context == ActivityThread.Top || !(d.Context is Activity)).ToList();
+
     // ---- finding views: the open dialogs first (top one first), then the activity's content
 
     static IEnumerable<View> Roots()
     {
-        foreach (var dialog in Enumerable.Reverse(Dialog.Showing))
+        foreach (var dialog in Enumerable.Reverse(Dialogs()))
         {
             if (dialog.ContentView != null) yield return dialog.ContentView;
             if (dialog is AlertDialog alert && alert.CustomTitle != null) yield return alert.CustomTitle;
@@ -264,7 +268,7 @@ static class Program
             menu.Insert(0, "home");
         if (menu.Count > 0)
             Console.WriteLine("  menu: " + string.Join(" | ", menu));
-        foreach (var dialog in Dialog.Showing)
+        foreach (var dialog in Dialogs())
             PrintDialog(dialog);
     }
 
