@@ -289,7 +289,7 @@ namespace CloudServer
                         var id = document.Root.Elements().FirstOrDefault(e => e.Name.LocalName == "id")?.Value;
                         if (string.IsNullOrEmpty(id))
                             return (400, Xml, Error("FRMW1001", "Entry senza id"), null);
-                        // A monitoring report replaces the last one of its archive; a clinical entry is never overwritten.
+                        // Each sync reports under its archive id again, so monitoring reports are all kept; a clinical entry is never overwritten.
                         if (path != "monitoring/synchronization" && _posted.Any(p => p.Resource == path && p.Id == id))
                             return (409, Xml, Error("FRMW1014", "Risorsa già presente: " + id), null);
                         _posted.Add(new PostedEntry { Resource = path, Id = id, Body = document });

@@ -60,29 +60,40 @@ static class Program
                 return 0;
             }
             PrintScreen();
-            string line;
+            // Commands that did nothing (a typo, a missing view) leave the screen as it is.
+            bool acted;
             do
             {
-                if (!Console.IsInputRedirected)
-                    Console.Write("> ");
-                line = Console.ReadLine();
-                if (line == null)
+                var line = ReadCommand();
+                if (line == null || line == "quit")
                     return 0;
-                line = line.Trim();
-            } while (line.Length == 0 || line.StartsWith("#"));
-            if (Console.IsInputRedirected)
-                Console.WriteLine("> " + line);
-            if (line == "quit")
-                return 0;
-            try
-            {
-                Execute(line);
-            }
-            catch (Exception e)
-            {
-                Console.Error.WriteLine("FATAL EXCEPTION: main\n" + e);
-            }
+                try
+                {
+                    acted = Execute(line);
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("FATAL EXCEPTION: main\n" + e);
+                    acted = true;
+                }
+            } while (!acted);
         }
+    }
+
+    static string ReadCommand()
+    {
+        string line;
+        do
+        {
+            if (!Console.IsInputRedirected)
+                Console.Write("> ");
+            line = Console.ReadLine()?.Trim();
+            if (line == null)
+                return null;
+        } while (line.Length == 0 || line.StartsWith("#"));
+        if (Console.IsInputRedirected)
+            Console.WriteLine("> " + line);
+        return line;
     }
 
     /// <summary>Runs the main looper until the app is quiet: nothing ran for a while, no progress dialog, no message due soon.</summary>
@@ -105,7 +116,7 @@ static class Program
         }
     }
 
-    static void Execute(string line)
+    static bool Execute(string line)
     {
         var parts = line.Split(' ', 2);
         var command = parts[0].ToLowerInvariant();
@@ -115,28 +126,28 @@ static class Program
         {
             case "help":
                 Console.WriteLine(Help);
-                break;
+                return false;
             case "show":
                 break;
             case "type":
             {
                 var (target, text) = SplitTarget(rest);
                 var field = Find(target, v => v is EditText) as TextView;
-                if (field == null) { Console.WriteLine("no field " + target); break; }
+                if (field == null) return Fail("no field " + target);
                 field.RequestFocus();
                 field.Text = text;
                 break;
             }
             case "done":
             {
-                if (!(Find(rest, v => v is EditText) is TextView field)) { Console.WriteLine("no field " + rest); break; }
+                if (!(Find(rest, v => v is EditText) is TextView field)) return Fail("no field " + rest);
                 field.OnEditorAction(ImeAction.Done);
                 break;
             }
             case "tap":
             {
                 var view = Find(rest, v => v.HasClickHandler || v is CompoundButton);
-                if (view == null || !view.Enabled) { Console.WriteLine("nothing to tap: " + rest); break; }
+                if (view == null || !view.Enabled) return Fail("nothing to tap: " + rest);
                 view.PerformClick();
                 break;
             }
@@ -144,7 +155,7 @@ static class Program
             {
                 var (target, number) = SplitTarget(rest);
                 if (!(Find(target, v => v is ListView) is ListView list) || list.Adapter == null || !int.TryParse(number, out var n)
-                    || n < 1 || n > list.Adapter.Count) { Console.WriteLine("no row " + rest); break; }
+                    || n < 1 || n > list.Adapter.Count) return Fail("no row " + rest);
                 list.PerformItemClick(list.Adapter.GetView(n - 1, null, list), n - 1, list.Adapter.GetItemId(n - 1));
                 break;
             }
@@ -154,7 +165,7 @@ static class Program
                 IMenuItem item = rest == "home" && top.ActionBar.HomeEnabled
                     ? new Android.Views.MenuItem(Android.Resource.Id.Home, "home")
                     : VisibleMenu(top).FirstOrDefault(i => Matches(i.Title, rest) || Matches(ResourceTable.NameOf("id", i.ItemId), rest));
-                if (item == null) { Console.WriteLine("no menu item " + rest); break; }
+                if (item == null) return Fail("no menu item " + rest);
                 top.OnOptionsItemSelected(item);
                 break;
             }
@@ -163,21 +174,21 @@ static class Program
                 var alert = dialog as AlertDialog;
                 var buttons = alert?.Buttons ?? new List<(DialogButtonType, string, EventHandler<DialogClickEventArgs>)>();
                 var index = int.TryParse(rest, out var n) ? n - 1 : buttons.FindIndex(b => Matches(b.text, rest));
-                if (index < 0 || index >= buttons.Count) { Console.WriteLine("no button " + rest); break; }
+                if (index < 0 || index >= buttons.Count) return Fail("no button " + rest);
                 alert.Click(buttons[index].type);
                 break;
             }
             case "item":
             {
                 var alert = dialog as AlertDialog;
-                if (alert?.Items == null || !int.TryParse(rest, out var n) || n < 1 || n > alert.Items.Length) { Console.WriteLine("no item " + rest); break; }
+                if (alert?.Items == null || !int.TryParse(rest, out var n) || n < 1 || n > alert.Items.Length) return Fail("no item " + rest);
                 alert.ChooseItem(n - 1);
                 break;
             }
             case "date":
             {
                 if (!(dialog is DatePickerDialog picker) || !DateTime.TryParse(rest, System.Globalization.CultureInfo.InvariantCulture,
-                    System.Globalization.DateTimeStyles.None, out var date)) { Console.WriteLine("no date picker, or not a date: " + rest); break; }
+                    System.Globalization.DateTimeStyles.None, out var date)) return Fail("no date picker, or not a date: " + rest);
                 picker.SetDate(date);
                 break;
             }
@@ -185,7 +196,7 @@ static class Program
             {
                 var tabs = ActivityThread.Top.ActionBar.Tabs;
                 var index = int.TryParse(rest, out var n) ? n - 1 : tabs.FindIndex(t => Matches(t.Text, rest));
-                if (index < 0 || index >= tabs.Count) { Console.WriteLine("no tab " + rest); break; }
+                if (index < 0 || index >= tabs.Count) return Fail("no tab " + rest);
                 tabs[index].Select();
                 break;
             }
@@ -202,9 +213,15 @@ static class Program
                 Settle(int.TryParse(rest, out var ms) ? ms : 1000);
                 break;
             default:
-                Console.WriteLine("unknown command; " + Help);
-                break;
+                return Fail("unknown command; " + Help);
         }
+        return true;
+    }
+
+    static bool Fail(string message)
+    {
+        Console.WriteLine(message);
+        return false;
     }
 
     static (string target, string text) SplitTarget(string rest)
@@ -289,7 +306,8 @@ static class Program
         }
         var alert = dialog as AlertDialog;
         var title = dialog.TitleText ?? (alert?.CustomTitle == null ? null : string.Join(" ", Visible(alert.CustomTitle).Select(Describe).Where(d => d != null)));
-        Console.WriteLine("  [dialog] " + title + (alert?.Message == null ? "" : ": " + alert.Message.Trim().Replace("\n", " / ")));
+        var message = alert?.Message?.Trim().Replace("\n", " / ");
+        Console.WriteLine("  [dialog] " + string.Join(": ", new[] { title, message }.Where(t => !string.IsNullOrEmpty(t))));
         if (dialog.ContentView != null)
             PrintTree(dialog.ContentView, "    ");
         if (alert?.Items != null)

@@ -1,23 +1,30 @@
-/*
- * Stands in for the SAC (SOGEI) certificate service, which can't be reached here. Starts the SOAP
- * endpoint of SacServer.cs on 127.0.0.1: SacServer [port] [private key PEM] [users JSON]; the
- * defaults are port 8095 and sac_key.pem and users.json beside the program.
- */
+// Stand-in for the SAC (SOGEI) certificate service, run alone: starts the SOAP endpoint
+// (SacServer.cs) on 127.0.0.1.
+// Usage: dotnet run --project stubs/SacServer -- [--port 8082] [--key stubs/SacServer/sac_key.pem] [--users stubs/SacServer/users.json]
 using System;
-using System.IO;
+using System.Threading;
 
 static class Program
 {
     static int Main(string[] args)
     {
-        int port = args.Length > 0 ? int.Parse(args[0]) : 8095;
-        string keyPath = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "sac_key.pem");
-        string usersPath = args.Length > 2 ? args[2] : Path.Combine(AppContext.BaseDirectory, "users.json");
-        using (var server = SacServer.Start(port, keyPath, usersPath))
+        var port = 8082;
+        var key = SacServer.DefaultKeyPath;
+        var users = SacServer.DefaultUsersPath;
+        for (var i = 0; i + 1 < args.Length; i += 2)
         {
-            Console.WriteLine("SAC stand-in listening on " + server.Url + " (Enter to stop)");
-            Console.ReadLine();
+            if (args[i] == "--port")
+                port = int.Parse(args[i + 1]);
+            else if (args[i] == "--key")
+                key = args[i + 1];
+            else if (args[i] == "--users")
+                users = args[i + 1];
         }
+        using var server = SacServer.Start(port, key, users);
+        Console.WriteLine($"SAC stand-in listening on {server.Url} (users {users}); Ctrl+C to stop");
+        var stop = new ManualResetEventSlim();
+        Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+        stop.Wait();
         return 0;
     }
 }

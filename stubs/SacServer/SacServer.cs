@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -38,8 +39,19 @@ public sealed class SacServer : IDisposable
 
     public string Url { get; private set; }
 
+    public static string DefaultKeyPath => Path.Combine(AppContext.BaseDirectory, "sac_key.pem");
+    public static string DefaultUsersPath => Path.Combine(AppContext.BaseDirectory, "users.json");
+
+    /// <summary>Starts the server; port 0 picks a free one.</summary>
     public static SacServer Start(int port, string keyPath, string usersPath)
     {
+        if (port == 0)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+        }
         return new SacServer(port, keyPath, usersPath);
     }
 

@@ -68,7 +68,8 @@ namespace cyriLia.Certificati.Droid.Activities
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            // Di ritorno da un nuovo certificato la lista va riletta
+            // Di ritorno da un nuovo certificato si torna alla lista, riletta
+            ViewModel.ViewMode = SentViewMode.View;
             ViewModel.LoadAsync(true);
         }
 

@@ -38,10 +38,8 @@ namespace Xamarin.Auth
             _accessTokenUrl = accessTokenUrl;
             _callbackUrl = callbackUrl;
             _getUsernameAsync = getUsernameAsync;
-            LogoutUrl = logoutUrl;
         }
 
-        public Uri LogoutUrl { get; }
         public bool ClearCookiesBeforeLogin { get; set; }
         public string Title { get; set; }
         public string HttpMethod { get; set; } = "GET";
@@ -137,7 +135,7 @@ namespace Xamarin.Auth
     /// </summary>
     public static class OAuth1
     {
-        public static string EncodeString(string value) => Uri.EscapeDataString(value ?? "");
+        static string EncodeString(string value) => Uri.EscapeDataString(value ?? "");
 
         /// <summary>Parses a query string or a form body ('?' optional, '+' is a space).</summary>
         public static Dictionary<string, string> ParseQuery(string query)
@@ -161,7 +159,7 @@ namespace Xamarin.Auth
         /// The signature base string of a request: its method, its URL without query, and every
         /// parameter (the URL's query, the given ones: form fields and oauth_* values) sorted.
         /// </summary>
-        public static string GetSignatureBaseString(string method, Uri url, IEnumerable<KeyValuePair<string, string>> parameters)
+        static string GetSignatureBaseString(string method, Uri url, IEnumerable<KeyValuePair<string, string>> parameters)
         {
             var all = ParseQuery(url.Query).Concat(parameters ?? Enumerable.Empty<KeyValuePair<string, string>>())
                 .Where(p => p.Key != "oauth_signature")
@@ -171,7 +169,7 @@ namespace Xamarin.Auth
             return method.ToUpperInvariant() + "&" + EncodeString(url.GetLeftPart(UriPartial.Path)) + "&" + EncodeString(string.Join("&", all));
         }
 
-        public static string GetSignature(string baseString, string consumerSecret, string tokenSecret)
+        static string GetSignature(string baseString, string consumerSecret, string tokenSecret)
         {
             using var hmac = new HMACSHA1(Encoding.ASCII.GetBytes(EncodeString(consumerSecret) + "&" + EncodeString(tokenSecret)));
             return Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(baseString)));
@@ -201,21 +199,6 @@ namespace Xamarin.Auth
             var signed = oauth.Concat(extraParams?.Where(p => !p.Key.StartsWith("oauth_")) ?? Enumerable.Empty<KeyValuePair<string, string>>());
             oauth["oauth_signature"] = GetSignature(GetSignatureBaseString(method, url, signed), consumerSecret, tokenSecret);
             return "OAuth " + string.Join(", ", oauth.Select(p => EncodeString(p.Key) + "=\"" + EncodeString(p.Value) + "\""));
-        }
-
-        /// <summary>The oauth_* values of an Authorization header.</summary>
-        public static Dictionary<string, string> ParseAuthorizationHeader(string header)
-        {
-            var result = new Dictionary<string, string>();
-            if (header == null || !header.StartsWith("OAuth ", StringComparison.OrdinalIgnoreCase))
-                return result;
-            foreach (var part in header.Substring(6).Split(','))
-            {
-                var i = part.IndexOf('=');
-                if (i > 0)
-                    result[Uri.UnescapeDataString(part.Substring(0, i).Trim())] = Uri.UnescapeDataString(part.Substring(i + 1).Trim().Trim('"'));
-            }
-            return result;
         }
     }
 }
