@@ -105,6 +105,9 @@ namespace cyriLia.Certificati
             {
                 Context.Current.RemoveAccount(Constants.Slave.Account.CloudServiceName);
                 Context.Current.RemoveAccount(Constants.Slave.Account.MEFServiceName);
+                // A new activation sets a new access code, with all its attempts.
+                GetService<ISecurityService>().SetAccessCode("");
+                Settings.Set("NumberOfRetry", "");
                 Settings.Set(Constants.Settings.NotLogged, "");
             }
 

@@ -389,8 +389,7 @@ static class Program
 
     static string Describe(Intent intent)
     {
-        var target = intent.Action == Intent.ActionChooser ? intent.ExtrasMap[Intent.ExtraIntent] as Intent : intent;
-        var extras = string.Join(", ", target.ExtrasMap.Select(e => e.Key + "=" + (e.Value is string[] a ? string.Join(";", a) : e.Value)));
-        return "intent " + target.Action + " " + target.Data + (target.Type == null ? "" : " type=" + target.Type) + (extras.Length > 0 ? " {" + extras + "}" : "");
+        var extras = string.Join(", ", intent.ExtrasMap.Select(e => e.Key + "=" + e.Value));
+        return "intent " + intent.Action + " " + intent.Data + (extras.Length > 0 ? " {" + extras + "}" : "");
     }
 }

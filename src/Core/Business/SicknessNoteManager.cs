@@ -47,7 +47,8 @@ namespace cyriLia.Certificati.Core.Business
             if (!String.IsNullOrEmpty(patient.ResidenceAddress))
             {
                 City cityResidenza = ClassificationDAL.GetCityByPostalCode(patient.ResidencePostalCode);
-                residenceStr = String.Format(residence, SecurityElement.Escape(cityResidenza.Istat), SecurityElement.Escape(patient.ResidenceCity), SecurityElement.Escape(patient.ResidenceAddress), SecurityElement.Escape(patient.ResidencePostalCode), SecurityElement.Escape(patient.ResidenceProvince));
+                string istatResidenza = cityResidenza != null ? cityResidenza.Istat : "";
+                residenceStr = String.Format(residence, SecurityElement.Escape(istatResidenza), SecurityElement.Escape(patient.ResidenceCity), SecurityElement.Escape(patient.ResidenceAddress), SecurityElement.Escape(patient.ResidencePostalCode), SecurityElement.Escape(patient.ResidenceProvince));
             }
             else {
                 residenceStr = "";

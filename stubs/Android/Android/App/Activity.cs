@@ -105,7 +105,6 @@ namespace Android.App
         protected virtual void OnCreate(Bundle savedInstanceState) =>
             Application.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
         protected virtual void OnStart() => Application.Dispatch(c => c.OnActivityStarted(this));
-        protected virtual void OnRestart() { }
         protected virtual void OnResume() => Application.Dispatch(c => c.OnActivityResumed(this));
         protected virtual void OnPause() => Application.Dispatch(c => c.OnActivityPaused(this));
         protected virtual void OnStop() => Application.Dispatch(c => c.OnActivityStopped(this));
@@ -133,18 +132,6 @@ namespace Android.App
             }
             dialog.Show();
             return true;
-        }
-
-        public void DismissDialog(int id)
-        {
-            if (ManagedDialogs.TryGetValue(id, out var dialog))
-                dialog.Dismiss();
-        }
-
-        public void RemoveDialog(int id)
-        {
-            DismissDialog(id);
-            ManagedDialogs.Remove(id);
         }
 
         public void SetContentView(int layoutResId) => SetContentView(LayoutInflater.Inflate(layoutResId, null));
@@ -185,7 +172,6 @@ namespace Android.App
 
         internal void PerformCreate() => OnCreate(null);
         internal void PerformStart() => OnStart();
-        internal void PerformRestart() => OnRestart();
         internal void PerformResume() => OnResume();
         internal void PerformPause() => OnPause();
         internal void PerformStop() => OnStop();

@@ -136,7 +136,6 @@ namespace Android.App
             {
                 if (!top.Started)
                 {
-                    top.PerformRestart();
                     top.PerformStart();
                     top.Started = true;
                 }

@@ -29,12 +29,8 @@ namespace Android.App
         internal View ContentView { get; set; }
 
         public event EventHandler ShowEvent;
-        public event EventHandler DismissEvent;
-        public event EventHandler CancelEvent;
 
         public void SetCancelable(bool flag) => Cancelable = flag;
-        public void SetTitle(string title) => TitleText = title;
-        public void SetContentView(View view) => ContentView = view;
 
         public void Show()
         {
@@ -44,19 +40,10 @@ namespace Android.App
             ShowEvent?.Invoke(this, EventArgs.Empty);
         }
 
-        public void Dismiss()
-        {
-            if (Showing.Remove(this))
-                DismissEvent?.Invoke(this, EventArgs.Empty);
-        }
+        public void Dismiss() => Showing.Remove(this);
 
-        public void Hide() => Showing.Remove(this);
-
-        public void Cancel()
-        {
-            CancelEvent?.Invoke(this, EventArgs.Empty);
-            Dismiss();
-        }
+        /// <summary>The user leaves the dialog (back).</summary>
+        public void Cancel() => Dismiss();
     }
 
     public class AlertDialog : Dialog
@@ -65,7 +52,6 @@ namespace Android.App
             new List<(DialogButtonType, string, EventHandler<DialogClickEventArgs>)>();
         internal string[] Items;
         internal int CheckedItem = -1;
-        internal bool SingleChoice;
         internal EventHandler<DialogClickEventArgs> ItemHandler;
 
         protected AlertDialog(Context context) : base(context) { }
@@ -83,14 +69,11 @@ namespace Android.App
             Dismiss();
         }
 
-        /// <summary>Chooses an item of the list; a plain list closes the dialog, a single-choice one only checks it.</summary>
+        /// <summary>Checks an item of the single-choice list.</summary>
         internal void ChooseItem(int which)
         {
-            if (SingleChoice)
-                CheckedItem = which;
+            CheckedItem = which;
             ItemHandler?.Invoke(this, new DialogClickEventArgs(which));
-            if (!SingleChoice)
-                Dismiss();
         }
 
         public class Builder : Java.Lang.Object
@@ -109,17 +92,10 @@ namespace Android.App
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Negative, text, handler);
             public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Neutral, text, handler);
 
-            public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler)
+            public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
             {
                 _dialog.Items = items;
                 _dialog.ItemHandler = handler;
-                return this;
-            }
-
-            public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
-            {
-                SetItems(items, handler);
-                _dialog.SingleChoice = true;
                 _dialog.CheckedItem = checkedItem;
                 return this;
             }

@@ -10,17 +10,13 @@ namespace Android.Content
     public interface ISharedPreferences
     {
         string GetString(string key, string defValue);
-        bool Contains(string key);
         ISharedPreferencesEditor Edit();
     }
 
     public interface ISharedPreferencesEditor
     {
         ISharedPreferencesEditor PutString(string key, string value);
-        ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
         bool Commit();
-        void Apply();
     }
 
     class SharedPreferences : ISharedPreferences
@@ -38,26 +34,22 @@ namespace Android.Content
         }
 
         public string GetString(string key, string defValue) => Read().TryGetValue(key, out var v) ? v : defValue;
-        public bool Contains(string key) => Read().ContainsKey(key);
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
         class Editor : ISharedPreferencesEditor
         {
             readonly SharedPreferences _owner;
             readonly Dictionary<string, string> _changes = new Dictionary<string, string>();
-            bool _clear;
             public Editor(SharedPreferences owner) { _owner = owner; }
 
             public ISharedPreferencesEditor PutString(string key, string value) { _changes[key] = value; return this; }
-            public ISharedPreferencesEditor Remove(string key) { _changes[key] = null; return this; }
-            public ISharedPreferencesEditor Clear() { _clear = true; return this; }
-            public void Apply() => Commit();
 
             public bool Commit()
             {
                 lock (Lock)
                 {
-                    var values = _clear ? new Dictionary<string, string>() : _owner.Read();
+                    var values = _owner.Read();
+                    // A null value removes the key, as on Android.
                     foreach (var c in _changes)
                         if (c.Value == null) values.Remove(c.Key); else values[c.Key] = c.Value;
                     new XDocument(new XElement("map", values.Select(v => new XElement("string", new XAttribute("name", v.Key), v.Value))))

@@ -6,16 +6,9 @@ using System.Threading;
 
 namespace Android.OS
 {
+    /// <summary>Saved instance state: none is ever saved here (activities start afresh), so it is always null.</summary>
     public class Bundle : Java.Lang.Object
     {
-        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-        public void PutString(string key, string value) => _values[key] = value;
-        public string GetString(string key) => _values.TryGetValue(key, out var v) ? v as string : null;
-        public void PutInt(string key, int value) => _values[key] = value;
-        public int GetInt(string key) => _values.TryGetValue(key, out var v) && v is int i ? i : 0;
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
-        public ICollection<string> KeySet() => _values.Keys;
-        internal object Get(string key) => _values.TryGetValue(key, out var v) ? v : null;
     }
 
     public interface IBinder { }

@@ -11,9 +11,6 @@ namespace Android.Views
     public interface IMenu
     {
         IMenuItem FindItem(int id);
-        IMenuItem GetItem(int index);
-        int Size();
-        void Clear();
     }
 
     public interface IMenuItem
@@ -21,16 +18,12 @@ namespace Android.Views
         int ItemId { get; }
         bool IsVisible { get; }
         IMenuItem SetVisible(bool visible);
-        IMenuItem SetEnabled(bool enabled);
     }
 
     internal class Menu : Java.Lang.Object, IMenu
     {
         internal readonly List<MenuItem> Items = new List<MenuItem>();
         public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
-        public IMenuItem GetItem(int index) => Items[index];
-        public int Size() => Items.Count;
-        public void Clear() => Items.Clear();
     }
 
     internal class MenuItem : Java.Lang.Object, IMenuItem
@@ -39,9 +32,7 @@ namespace Android.Views
         public int ItemId { get; }
         internal string Title { get; }
         public bool IsVisible { get; private set; } = true;
-        internal bool IsEnabled { get; private set; } = true;
         public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
-        public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
     }
 
     public class MenuInflater : Java.Lang.Object
@@ -54,7 +45,6 @@ namespace Android.Views
                 var attrs = new XmlAttributeSet(element);
                 var item = new MenuItem(ResourceTable.IdOfReference(attrs.Android("id") ?? "@+id/"), ResourceTable.Resolve(attrs.Android("title")));
                 item.SetVisible(attrs.Android("visible") != "false");
-                item.SetEnabled(attrs.Android("enabled") != "false");
                 items.Add(item);
             }
         }

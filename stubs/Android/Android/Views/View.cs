@@ -41,12 +41,9 @@ namespace Android.Views
         public virtual bool Enabled { get; set; } = true;
         public bool Focusable { get; set; }
         public bool FocusableInTouchMode { get; set; }
-        public bool IsFocused => _focused == this;
-        public Java.Lang.Object Tag { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public Android.OS.IBinder WindowToken => null;
         public Android.OS.IBinder ApplicationWindowToken => null;
-        internal ViewGroup Parent { get; set; }
 
         public event EventHandler Click;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
@@ -99,21 +96,7 @@ namespace Android.Views
         public int ChildCount => _children.Count;
         public View GetChildAt(int index) => _children[index];
 
-        public virtual void AddView(View child) => AddView(child, -1);
-
-        public virtual void AddView(View child, int index)
-        {
-            child.Parent = this;
-            if (index < 0) _children.Add(child); else _children.Insert(index, child);
-        }
-
-        public virtual void RemoveView(View view)
-        {
-            _children.Remove(view);
-            view.Parent = null;
-        }
-
-        public virtual void RemoveAllViews() => _children.Clear();
+        public virtual void AddView(View child) => _children.Add(child);
 
         internal override View FindViewTraversal(int id)
         {

@@ -240,7 +240,6 @@ namespace Android.Widget
 
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
 
-        public void SetQuery(string query, bool submit) => _query.Text = query;
         public void SetIconifiedByDefault(bool iconified) { }
 
         public class QueryTextChangeEventArgs : EventArgs

@@ -58,8 +58,6 @@ namespace Android.Content.Res
 
         public string GetString(int index) => _values[index];
         public bool GetBoolean(int index, bool defValue) => _values[index] == null ? defValue : bool.Parse(_values[index]);
-        public int GetInt(int index, int defValue) => _values[index] == null ? defValue : int.Parse(_values[index]);
-        public bool HasValue(int index) => _values[index] != null;
         public void Recycle() { }
     }
 
