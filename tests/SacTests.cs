@@ -34,7 +34,8 @@ namespace cyriLia.Certificati.Tests
             new WelcomeViewModel().StartActivation(a => authenticator = a);
             authenticator.LoginAsync("mrossi", "Medico2024!").Wait();
 
-            DAL<Patient>.Save(new Patient { Id = "a1", Name = "Maria", Surname = "Rossi", TaxCode = "RSSMRA80A01H501U", ResidenceAddress = "Via Roma 1", ResidenceCity = "ROMA", ResidencePostalCode = "00185", ResidenceProvince = "RM" });
+            // As the cloud syncs it: no postal code.
+            DAL<Patient>.Save(new Patient { Id = "a1", Name = "Maria", Surname = "Rossi", TaxCode = "RSSMRA80A01H501U", ResidenceAddress = "Via Roma 1", ResidenceCity = "ROMA", ResidencePostalCode = "", ResidenceProvince = "" });
             DAL<PatientRecord>.Save(new PatientRecord { Id = "ra1", PatientId = "a1", OwnerId = "4711", AuthorId = "4711" });
             _patient = new PatientManager().ReadByPatientRecord("ra1");
         }
