@@ -130,6 +130,11 @@ namespace cyriLia.Certificati.Tests
             Assert.Null(stillKept.ProtocolId);
             Assert.DoesNotContain(_cloud.Posted, p => p.Resource == "clinicalrecords/sicknessnote");
             Assert.DoesNotContain(_app.Pages.Opened, p => p.Page == Pages.Identifiers.SendMEF);
+
+            // A new certificate offers the unsent draft again.
+            new SicknessNoteSentViewModel { Patient = _patient }.CreateSicknessNote();
+            Assert.Equal(Pages.Identifiers.NewCertificate, _app.Pages.Last);
+            Assert.Equal(kept.Id, ((SicknessNoteRete)_app.Pages.Opened[^1].Arguments[Pages.Arguments.SicknessNote]).Id);
         }
 
         [Fact]
@@ -183,6 +188,10 @@ namespace cyriLia.Certificati.Tests
             Assert.False(fromSac.Annullato);
 
             vm.SelectedSicknessNote = fromSac;
+            vm.ReplySicknessNote();
+            Assert.Equal(Pages.Identifiers.NewCertificate, _app.Pages.Last);
+            Assert.Equal(protocol, ((SicknessNoteRete)_app.Pages.Opened[^1].Arguments[Pages.Arguments.SicknessNote]).ProtocolId);
+
             ApplicationController.Current.RegisterServices(new ConfirmDialogs());
             await vm.CancelSicknessNoteAsync();
             await Until(() => vm.SicknessNotes.FirstOrDefault()?.Annullato == true);
