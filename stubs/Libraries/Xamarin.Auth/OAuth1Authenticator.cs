@@ -49,24 +49,30 @@ namespace Xamarin.Auth
 
         /// <summary>
         /// Runs the whole flow with the credentials typed in the login screen and raises Completed,
-        /// authenticated or not (wrong credentials, a refused token or an unreachable server).
+        /// authenticated or not.
         /// </summary>
-        public async Task LoginAsync(string username, string password)
+        public async Task LoginAsync(string username, string password) => OnCompleted(await SignInAsync(username, password));
+
+        /// <summary>
+        /// The account the flow gives, or null for wrong credentials, a refused token or an unreachable server.
+        /// </summary>
+        public async Task<Account> SignInAsync(string username, string password)
         {
-            Account account = null;
             try
             {
-                account = await AuthenticateAsync(username, password);
+                return await AuthenticateAsync(username, password);
             }
             catch (HttpRequestException ex)
             {
                 Console.WriteLine("OAuth1Authenticator: " + ex.Message);
+                return null;
             }
-            Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(account));
         }
 
+        public void OnCompleted(Account account) => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(account));
+
         /// <summary>The user left the login screen.</summary>
-        public void OnCancelled() => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(null));
+        public void OnCancelled() => OnCompleted(null);
 
         async Task<Account> AuthenticateAsync(string username, string password)
         {
