@@ -2,7 +2,8 @@
 // OAuth 1.0a (request token, login form, access token, logout) with HMAC-SHA1 checked on every data
 // request; Atom-like feeds of patients, patient records (secrets) and exemptions with the paging and
 // filters SyncService asks for; the signed-in practitioner (authentication/identify); and the entries
-// the app posts (monitoring report, sickness notes, problem observations). Data come from a seed file.
+// the app posts (monitoring report, sickness notes, problem observations). Data come from a seed file;
+// with a state file, access tokens and posted entries are saved to it after each change and loaded at start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -93,6 +94,11 @@ namespace CloudServer
         readonly object _lock = new object();
         readonly Dictionary<string, Token> _tokens = new Dictionary<string, Token>();
         readonly List<PostedEntry> _posted = new List<PostedEntry>();
+        string _statePath;
+
+        // What a state file holds: access tokens, and each posted entry as resource, id and body.
+        class State { public List<Token> Tokens { get; set; } public List<string[]> Posted { get; set; } }
+        static readonly JsonSerializerOptions StateOptions = new JsonSerializerOptions { IncludeFields = true };
 
         public CloudData Data { get; }
         public string Url { get; }
@@ -108,8 +114,8 @@ namespace CloudServer
             _listener.Prefixes.Add(Url);
         }
 
-        /// <summary>Starts the server; port 0 picks a free one.</summary>
-        public static Cloud Start(int port, string seedPath)
+        /// <summary>Starts the server; port 0 picks a free one. A state file, if given, keeps tokens and posted entries.</summary>
+        public static Cloud Start(int port, string seedPath, string statePath = null)
         {
             if (port == 0)
             {
@@ -119,7 +125,14 @@ namespace CloudServer
                 probe.Stop();
             }
             var data = JsonSerializer.Deserialize<CloudData>(File.ReadAllText(seedPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
-            var cloud = new Cloud(port, data);
+            var cloud = new Cloud(port, data) { _statePath = statePath };
+            if (statePath != null && File.Exists(statePath))
+            {
+                var state = JsonSerializer.Deserialize<State>(File.ReadAllText(statePath), StateOptions);
+                foreach (var token in state.Tokens)
+                    cloud._tokens[token.Key] = token;
+                cloud._posted.AddRange(state.Posted.Select(p => new PostedEntry { Resource = p[0], Id = p[1], Body = XDocument.Parse(p[2]) }));
+            }
             cloud._listener.Start();
             Task.Run(cloud.Loop);
             return cloud;
@@ -188,6 +201,12 @@ namespace CloudServer
                 lock (_lock)
                 {
                     var (status, contentType, text, location) = Route(request, path, query, form, body);
+                    if (_statePath != null) // after every request: small data, and an access token may come by GET
+                        File.WriteAllText(_statePath, JsonSerializer.Serialize(new State
+                        {
+                            Tokens = _tokens.Values.Where(t => t.Access).ToList(),
+                            Posted = _posted.Select(p => new[] { p.Resource, p.Id, p.Body.ToString() }).ToList(),
+                        }, StateOptions));
                     response.StatusCode = status;
                     if (location != null)
                         response.RedirectLocation = location;

@@ -3,8 +3,9 @@
  * endpoint on 127.0.0.1 for the operations SogeiClient sends (InvioCertificato, ListaCertificati,
  * AnnullaCertificato). Each call carries the MEF user name, password and PIN; the PIN arrives
  * encrypted with the stand-in certificate's public key and is decrypted with its private key.
- * Users come from a JSON file; certificates are kept in memory while the server runs. Bad
- * credentials and an unknown protocol answer a SOAP fault.
+ * Users come from a JSON file; certificates are kept in memory while the server runs and, with a
+ * state file, saved to it after each change and loaded at start. Bad credentials and an unknown
+ * protocol answer a SOAP fault.
  */
 using System;
 using System.Collections.Generic;
@@ -36,14 +37,18 @@ public sealed class SacServer : IDisposable
     // Certificati ricevuti, ciascuno con l'utente che l'ha inviato
     private readonly List<(string User, XElement Certificate)> _certificates = new List<(string, XElement)>();
     private long _lastNumber = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    private readonly string _statePath;
+
+    // What a state file holds: the last number given, and each certificate as user and XML.
+    private class State { public long LastNumber { get; set; } public List<string[]> Certificates { get; set; } }
 
     public string Url { get; private set; }
 
     public static string DefaultKeyPath => Path.Combine(AppContext.BaseDirectory, "sac_key.pem");
     public static string DefaultUsersPath => Path.Combine(AppContext.BaseDirectory, "users.json");
 
-    /// <summary>Starts the server; port 0 picks a free one.</summary>
-    public static SacServer Start(int port, string keyPath, string usersPath)
+    /// <summary>Starts the server; port 0 picks a free one. A state file, if given, keeps the certificates.</summary>
+    public static SacServer Start(int port, string keyPath, string usersPath, string statePath = null)
     {
         if (port == 0)
         {
@@ -52,11 +57,18 @@ public sealed class SacServer : IDisposable
             port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
         }
-        return new SacServer(port, keyPath, usersPath);
+        return new SacServer(port, keyPath, usersPath, statePath);
     }
 
-    private SacServer(int port, string keyPath, string usersPath)
+    private SacServer(int port, string keyPath, string usersPath, string statePath)
     {
+        _statePath = statePath;
+        if (statePath != null && File.Exists(statePath))
+        {
+            State state = JsonSerializer.Deserialize<State>(File.ReadAllText(statePath));
+            _lastNumber = Math.Max(_lastNumber, state.LastNumber);
+            _certificates.AddRange(state.Certificates.Select(c => (c[0], XElement.Parse(c[1]))));
+        }
         _key.ImportFromPem(File.ReadAllText(keyPath));
         using (JsonDocument users = JsonDocument.Parse(File.ReadAllText(usersPath)))
             foreach (JsonElement u in users.RootElement.EnumerateArray())
@@ -115,6 +127,7 @@ public sealed class SacServer : IDisposable
                     DateTime received = DateTime.Now;
                     certificate.Add(new XElement(Ns + "IdCertificato", protocol), new XElement(Ns + "DataRicezione", received), new XElement(Ns + "Annullato", false));
                     _certificates.Add((user, certificate));
+                    Save();
                     return new XElement(Ns + "InvioCertificatoResponse", new XElement(Ns + "IdCertificato", protocol), new XElement(Ns + "DataRicezione", received));
                 }
             case "ListaCertificati":
@@ -137,11 +150,22 @@ public sealed class SacServer : IDisposable
                     DateTime received = DateTime.Now;
                     certificate.Element(Ns + "Annullato").Value = "true";
                     certificate.Add(new XElement(Ns + "IdAnnullamento", cancellation), new XElement(Ns + "DataAnnullamento", received));
+                    Save();
                     return new XElement(Ns + "AnnullaCertificatoResponse", new XElement(Ns + "IdAnnullamento", cancellation), new XElement(Ns + "DataRicezione", received));
                 }
             default:
                 throw new FaultException("Operazione sconosciuta: " + call.Name.LocalName);
         }
+    }
+
+    private void Save()
+    {
+        if (_statePath != null)
+            File.WriteAllText(_statePath, JsonSerializer.Serialize(new State
+            {
+                LastNumber = _lastNumber,
+                Certificates = _certificates.Select(c => new[] { c.User, c.Certificate.ToString() }).ToList(),
+            }));
     }
 
     private string DecryptPin(string encrypted)
