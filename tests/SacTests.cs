@@ -128,6 +128,8 @@ namespace cyriLia.Certificati.Tests
             var stillKept = new SicknessNoteManager().ReadTemporaryCertificate(_patient);
             Assert.Equal(kept.Id, stillKept.Id);
             Assert.Null(stillKept.ProtocolId);
+            // The queue posts only what reached SAC: the draft stays off the cloud.
+            new SicknessNoteManager().SendFromQueue();
             Assert.DoesNotContain(_cloud.Posted, p => p.Resource == "clinicalrecords/sicknessnote");
             Assert.DoesNotContain(_app.Pages.Opened, p => p.Page == Pages.Identifiers.SendMEF);
 

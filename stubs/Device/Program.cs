@@ -32,6 +32,9 @@ static class Program
             return i >= 0 && i + 1 < args.Length ? args[i + 1] : Environment.GetEnvironmentVariable(env);
         }
 
+        // The phone the app is made for runs with an Italian locale (dates in the mail text, for one).
+        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CurrentCulture =
+            new System.Globalization.CultureInfo("it-IT");
         Context.AppDataFolder = System.IO.Path.GetFullPath(Option("--data", "CYRILIA_DATA") ?? Context.AppDataFolder);
         var cloud = Option("--cloud", "CYRILIA_CLOUD");
         if (cloud != null)

@@ -291,7 +291,7 @@ namespace cyriLia.Certificati.Core.Business
             try {
                 DateTime minDate = DateTime.Now.AddDays(-15);
                 Dictionary<string, Patient> patients = new Dictionary<string, Patient>();
-                foreach (SicknessNoteRete i in ConnectionProvider.Get(Databases.ClinicalRecords).Table<SicknessNoteRete>().Where(n => n.Sent == false && n.Deleted == false && n.LastPublishedDate > minDate))
+                foreach (SicknessNoteRete i in ConnectionProvider.Get(Databases.ClinicalRecords).Table<SicknessNoteRete>().Where(n => n.Sent == false && n.ProtocolId != null && n.Deleted == false && n.LastPublishedDate > minDate))
                 {
                     try
                     {
