@@ -105,7 +105,11 @@ namespace cyriLia.Certificati
             {
                 Context.Current.RemoveAccount(Constants.Slave.Account.CloudServiceName);
                 Context.Current.RemoveAccount(Constants.Slave.Account.MEFServiceName);
-                // A new activation sets a new access code, with all its attempts.
+                // A new activation sets a new access code, with all its attempts; the kept
+                // databases go back to the archive id, their key while no access code is set.
+                ConnectionProvider.ClearPool();
+                foreach (var database in new[] { Databases.AppData, Databases.ClinicalRecords })
+                    ConnectionProvider.TryChangePassword(ConnectionProvider.GetDatabasePath(database), GetService<ISecurityService>().GetAccessCode(), DeviceInfo.ArchiveId);
                 GetService<ISecurityService>().SetAccessCode("");
                 Settings.Set("NumberOfRetry", "");
                 Settings.Set(Constants.Settings.NotLogged, "");

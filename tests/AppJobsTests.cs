@@ -37,6 +37,11 @@ namespace cyriLia.Certificati.Tests
             Assert.True(File.Exists(ConnectionProvider.GetDatabasePath(Databases.Base)));
             Assert.Equal(0, ConnectionProvider.Get(Databases.AppData).Table<Patient>().Count());
             Assert.Equal(0, ConnectionProvider.Get(Databases.ClinicalRecords).Table<SicknessNoteRete>().Count());
+
+            // A data file that is no database is made again, with all its tables.
+            ConnectionProvider.ClearPool();
+            File.WriteAllText(ConnectionProvider.GetDatabasePath(Databases.AppData), "no database here");
+            Assert.Equal(0, ConnectionProvider.Get(Databases.AppData).Table<PatientPostalCode>().Count());
         }
 
         [Fact]
@@ -130,7 +135,7 @@ namespace cyriLia.Certificati.Tests
         }
 
         [Fact]
-        public void NewCertificate_ValidationNamesWhatIsMissing()
+        public async Task NewCertificate_ValidationNamesWhatIsMissing()
         {
             TestApp.Start();
             var vm = new CertificateViewModel { Patient = new Patient { Name = "Maria", Surname = "Rossi", TaxCode = "RSSMRA80A01H501U", ResidenceAddress = "Via Roma 1", ResidenceCity = "ROMA" } };
@@ -145,6 +150,8 @@ namespace cyriLia.Certificati.Tests
             Assert.Equal("E' necessario impostare la città di residenza del paziente", Assert.Throws<Exception>(() => vm.Validate()).Message);
             vm.Patient = null;
             Assert.Equal("Nessun paziente selezionato. Impossibile inviare il certificato.", Assert.Throws<Exception>(() => vm.Validate()).Message);
+            await vm.SendAsync();
+            Assert.Equal("Nessun paziente selezionato. Impossibile inviare il certificato.", vm.ErrorMessage);
         }
     }
 }

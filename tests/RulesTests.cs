@@ -17,10 +17,11 @@ namespace cyriLia.Certificati.Tests
         [Fact]
         public void NvcParser_ReadsNamedValuesPlainElementsAndFlags()
         {
-            var data = XElement.Parse("<d><n n='Name'><v>Maria</v></n><SURNAME>Rossi</SURNAME><c n='Active' c='1'/><n n='Empty'/></d>");
+            var data = XElement.Parse("<d><n n='Name'><v>Maria</v></n><SURNAME>Rossi</SURNAME><c n='Active' c='1'/><c n='Trap'>0</c><n n='Empty'/></d>");
             Assert.Equal("Maria", NvcParser.GetElementValue(data, "name"));
             Assert.Equal("Rossi", NvcParser.GetElementValue(data, "Surname"));
             Assert.Equal("1", NvcParser.GetElementValue(data, "Active"));
+            Assert.Equal("0", NvcParser.GetElementValue(data, "Trap"));
             Assert.Equal("", NvcParser.GetElementValue(data, "Missing"));
             Assert.Equal("", NvcParser.GetElementValue(null, "Name"));
         }

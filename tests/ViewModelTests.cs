@@ -142,6 +142,7 @@ namespace cyriLia.Certificati.Tests
             vm.Init();
             Assert.Equal(("127.0.0.1:9", "doctor", "test-device"), (vm.ServerHost, vm.CloudName, vm.DeviceId));
 
+            Assert.Equal("p001", Context.Current.GetCurrentPractitioner().Id);
             vm.ServerHost = "127.0.0.1:8";
             vm.MustCleanAccount = true;
             vm.MustCleanDatabase = true;
@@ -153,6 +154,10 @@ namespace cyriLia.Certificati.Tests
             Assert.Equal(0, ConnectionProvider.Get(Databases.AppData).Table<Patient>().Count());
             Assert.Equal(Pages.Identifiers.Welcome, app.Pages.Last);
             Assert.False(vm.MustCleanDatabase);
+
+            // Another practitioner activates the app in the same session.
+            TestApp.SignIn("p002");
+            Assert.Equal("p002", Context.Current.GetCurrentPractitioner().Id);
         }
     }
 }

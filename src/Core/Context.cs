@@ -25,7 +25,7 @@ namespace cyriLia.Certificati.Core
         private static Context _current;
         private AccountStore _store;
         /// <summary>
-        /// Cached after the first successful read, and none of the account methods here clear it.
+        /// Cached after the first successful read, until an account is saved or removed.
         /// </summary>
         private Practitioner _currentPractitioner;
 
@@ -81,6 +81,7 @@ namespace cyriLia.Certificati.Core
         {
             // Only the first account for the service is replaced, which keeps one account per
             // service as long as all saves go through here.
+            _currentPractitioner = null;
             var previousAccount = AccountFor(serviceName);
             if (previousAccount.IsLogged())
                 GetCurrentStore().Delete(previousAccount, serviceName);

@@ -181,13 +181,15 @@ namespace cyriLia.Certificati.Core
         public static IEnumerable<T> DistinctBy<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keySelector)
         {
             TKey lastKey = default(TKey);
+            bool hasLastKey = false;
             foreach (var group in items.GroupBy(keySelector))
             {
-                if (group.Key.Equals(lastKey))
+                if (hasLastKey && Equals(group.Key, lastKey))
                 {
                     continue;
                 }
 
+                hasLastKey = true;
                 lastKey = group.Key;
                 yield return group.FirstOrDefault();
             }

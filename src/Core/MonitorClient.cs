@@ -104,7 +104,7 @@ namespace cyriLia.Certificati.Core
       }
       catch (Exception ex)
       {
-        throw new MonitorException(ex.Message, ex.InnerException);
+        throw new MonitorException(ex.Message, ex);
       }
     }
   }

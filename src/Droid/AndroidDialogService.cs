@@ -24,6 +24,7 @@ namespace cyriLia.Certificati.Droid
 					new AlertDialog.Builder ((Context)workflow.CurrentActivity)
 					.SetTitle (title)
 					.SetMessage (message)
+					.SetCancelable (false)
 					.SetNegativeButton (button1, delegate {
 						tcs.TrySetResult (MessagingResult.Button1);
 					})
@@ -48,6 +49,7 @@ namespace cyriLia.Certificati.Droid
 					new AlertDialog.Builder((Context)workflow.CurrentActivity)
 					.SetTitle(title)
 					.SetMessage(message)
+					.SetCancelable(false)
 					.SetNeutralButton(buttonText, delegate { tcs.TrySetResult(MessagingResult.Button1); })
 					.Show();
 				}

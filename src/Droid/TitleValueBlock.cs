@@ -45,7 +45,7 @@ namespace cyriLia.Certificati.Droid
                 if (e.HasFocus)
                 {
                     var inputManager = (InputMethodManager)this.Context.GetSystemService(Context.InputMethodService);
-                    inputManager.ShowSoftInput(this, global::Android.Views.InputMethods.ShowFlags.Forced);
+                    inputManager.ShowSoftInput(ValueTextView, global::Android.Views.InputMethods.ShowFlags.Forced);
                 }
             };
             ValueTextView.SetOnEditorActionListener(this);

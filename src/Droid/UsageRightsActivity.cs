@@ -34,7 +34,7 @@ namespace cyriLia.Certificati.Droid
             (
                 () =>
                 {
-                    UsageRightsWebView.LoadData(ViewModel.UsageRightText, "text/html; charset=utf-8", "utf-8");
+                    UsageRightsWebView.LoadDataWithBaseURL(null, ViewModel.UsageRightText, "text/html", "utf-8", null);
                 })
             );
             ViewModel.Callback = this.GetNavigationArgument<ICallbackListener<bool?>>(Pages.Arguments.CallbackListener);

@@ -134,6 +134,7 @@ namespace cyriLia.Certificati.Code.Data
 							conn.CreateTable<Patient> ();
 							conn.CreateTable<PatientRecord> ();
 							conn.CreateTable<PatientExemption> ();
+							conn.CreateTable<PatientPostalCode> ();
 							conn.CreateTable<GlobalSettings> ();
 
 							conn.CreateTable<Practitioner> ();
@@ -148,6 +149,7 @@ namespace cyriLia.Certificati.Code.Data
 				}
 				catch (SQLiteException ex)
 				{
+					conn?.Close ();
 					if (tryChangePassword && TryChangePassword(databasePath, deviceInfo.ArchiveId, databaseKey))
 					{
 						tryChangePassword = false;
@@ -172,7 +174,7 @@ namespace cyriLia.Certificati.Code.Data
 			return conn;
 		}
 			
-		static bool TryChangePassword(string databasePath, string oldPassword, string newPassword)
+		internal static bool TryChangePassword(string databasePath, string oldPassword, string newPassword)
 		{
 			var connectionString = "Data Source=" + databasePath;
 			SqliteConnection conn = null;
@@ -187,6 +189,15 @@ namespace cyriLia.Certificati.Code.Data
 				var cmd = conn.CreateCommand();
 				
 				// raw sqlite does not accept parameters for setting the password, so we need to escape it within the command sring
+				if (oldPassword != null)
+				{
+					// the old key opens the database with the cipher settings it was written with
+					cmd.CommandText = "SELECT quote($oldPassword);";
+					cmd.Parameters.AddWithValue("$oldPassword", oldPassword);
+					cmd.CommandText = "PRAGMA key = " + (string)cmd.ExecuteScalar () + "; PRAGMA cipher_compatibility = 3; PRAGMA kdf_iter = '4000';";
+					cmd.Parameters.Clear();
+					cmd.ExecuteNonQuery ();
+				}
 				cmd.CommandText = "SELECT quote($newPassword);";
 				cmd.Parameters.AddWithValue("$newPassword", newPassword);
 

@@ -98,7 +98,7 @@ namespace cyriLia.Certificati.Core.Client
                             n.Name.LocalName == "c" && n.Attribute("n").Value.Equals(elementName, StringComparison.InvariantCultureIgnoreCase));
 
                 if (result != null)
-                    return result.Attributes().Where(a => a.Name.LocalName == "c").Select(a => a.Value).FirstOrDefault() ?? "";
+                    return result.Attributes().Where(a => a.Name.LocalName == "c").Select(a => a.Value).FirstOrDefault() ?? result.Value;
             }
             return "";
         }

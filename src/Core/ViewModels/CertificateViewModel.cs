@@ -193,7 +193,7 @@ namespace cyriLia.Certificati.Core.ViewModels
             sickenessNote.VisitKind = "A";
             sickenessNote.TypeNote = TypeNote;
             sickenessNote.DiagnosisNote = DiagnosisNote;
-            sickenessNote.PatientRecord = Patient.RecordId;
+            sickenessNote.PatientRecord = Patient?.RecordId;
             sickenessNote.Owner = PractitionerId;
             sickenessNote.Worked = GiornataLavorata;
             sickenessNote.Trauma = Trauma;

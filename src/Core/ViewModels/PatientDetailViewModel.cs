@@ -31,6 +31,7 @@ namespace cyriLia.Certificati.Core.ViewModels
                 }
 
                 _patient = value;
+                _displayAddress = null;
                 CompletePatient();
                 OnPropertyChanged();
             }

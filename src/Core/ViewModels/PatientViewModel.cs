@@ -52,7 +52,7 @@ namespace cyriLia.Certificati.Core.ViewModels
         {
             get
             {
-                if (String.IsNullOrEmpty(Patient.AvailabilityCity))
+                if (_patient == null || String.IsNullOrEmpty(Patient.AvailabilityCity))
                 {
                     return "";
                 }

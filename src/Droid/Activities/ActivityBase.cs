@@ -294,9 +294,10 @@ namespace cyriLia.Certificati.Droid.Activities
             {
                 progressDictionary[context].SetMessage(message);
             }
+            var dialog = progressDictionary[context];
             ((Android.App.Activity)context).RunOnUiThread(() =>
             {
-                progressDictionary[context].Show();
+                dialog.Show();
             });
         }
 
@@ -304,9 +305,10 @@ namespace cyriLia.Certificati.Droid.Activities
         {
             if (progressDictionary.ContainsKey(context))
             {
+                var dialog = progressDictionary[context];
                 ((Android.App.Activity)context).RunOnUiThread(() =>
                 {
-                    progressDictionary[context].Dismiss();
+                    dialog.Dismiss();
                 });
                 progressDictionary.Remove(context);
             }

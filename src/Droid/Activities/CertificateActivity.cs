@@ -258,7 +258,7 @@ namespace cyriLia.Certificati.Droid.Activities
 
                             selected = TypeBlock.ValueText;
 
-                            b.SetSingleChoiceItems(values, 0, (s, args) => {
+                            b.SetSingleChoiceItems(values, Array.IndexOf(values, selected), (s, args) => {
                                 selected = values[args.Which];
                             });
 
@@ -324,7 +324,7 @@ namespace cyriLia.Certificati.Droid.Activities
 
                             selectedI = IncentivesBlock.ValueText;
 
-                            b.SetSingleChoiceItems(incentives, 0, (s, args) =>
+                            b.SetSingleChoiceItems(incentives, Array.IndexOf(incentives, selectedI), (s, args) =>
                                 selectedI = incentives[args.Which]);
 
                             b.SetPositiveButton("Imposta", (s, args) =>

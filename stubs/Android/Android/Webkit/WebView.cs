@@ -15,5 +15,6 @@ namespace Android.Webkit
         internal string Data { get; private set; }
 
         public void LoadData(string data, string mimeType, string encoding) => Data = data;
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Data = data;
     }
 }
