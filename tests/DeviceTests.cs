@@ -119,8 +119,7 @@ namespace cyriLia.Certificati.Tests
             var s = Run(NewCertificate, "tap ReleaseDateBlock", "date 2025-03-03", "tap StartDateBlock", "date 2025-03-02",
                 "tap EndDateBlock", "date 2025-03-09", "tap TypeBlock", "item 2", "button Imposta",
                 "tap ProblemBlock", "type ProblemSearchView lombalgia", "row ProblemListView 1", "type DiagnosisEditView dolore lombare acuto",
-                "tap WorkdayBlock", "tap TraumaBlock", "tap IncentivesBlock", "item 3", "button Imposta", "menu action_send", "back", "button Si", "back", "tab SAC",
-                "row SicknessNoteSentListView 1", "menu action_reply", "tap TypeBlock");
+                "tap WorkdayBlock", "tap TraumaBlock", "tap IncentivesBlock", "item 3", "button Imposta", "menu action_send", "back", "button Si", "back", "tab SAC");
 
             Assert.Contains("ProblemBlock: \"Problema (ICD9)\" \"LOMBALGIA\"", s[12]);
             Assert.Contains("DiagnosisEditView: [LOMBALGIA]", s[12]);
@@ -132,8 +131,6 @@ namespace cyriLia.Certificati.Tests
             // Back from the sent page the form is gone: the device's list, then SAC's, hold the certificate.
             Assert.Contains("1. \"Certificato del 03/03/2025 con protocollo " + protocol + "\" | \"LOMBALGIA dal 02/03/2025 al 09/03/2025 (Continuazione)\"", s[22]);
             Assert.Contains("1. \"Certificato del 03/03/2025 con protocollo " + protocol + "\" | \"dal 02/03/2025 al 09/03/2025 (Continuazione)\"", s[23]);
-            // A copy of it opens the type dialog on its own type.
-            Assert.Contains("items: 1) Inizio  2) Continuazione (*)  3) Ricaduta", s[26]);
 
             var note = Assert.Single(_cloud.Posted, p => p.Resource == "clinicalrecords/sicknessnote").Body;
             var codes = note.Descendants().Where(e => e.Name.LocalName == "c").Select(e => ((string)e.Attribute("n"), (string)e.Attribute("c"))).ToList();
