@@ -131,6 +131,24 @@ namespace cyriLia.Certificati.Tests
             Assert.True(string.IsNullOrEmpty(vm.ErrorMessage));
         }
 
+        [Fact]
+        public async Task Each_failed_refresh_of_the_patient_list_shows_its_error()
+        {
+            await Activate("mrossi", "Medico2024!");
+            Constants.Master.BaseAddress = "http://127.0.0.1:9/";
+            var vm = new PatientsViewModel();
+            var errors = 0;
+            vm.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(vm.HasError) && vm.HasError == true) Interlocked.Increment(ref errors); };
+            for (var refresh = 1; refresh <= 2; refresh++)
+            {
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                vm.LoadAsync(true);
+                for (var i = 0; i < 100 && errors < refresh; i++)
+                    await Task.Delay(50);
+            }
+            Assert.Equal(2, errors);
+        }
+
         // The monitoring reports the cloud received, as key/value properties, oldest first.
         async Task<List<Dictionary<string, string>>> Reports(int count)
         {

@@ -170,7 +170,7 @@ namespace cyriLia.Certificati.Tests
         {
             var s = Run(Activation.Concat(AccessCode).ToArray(), "menu action_patients_settings", "tap InfoButton", "button OK",
                 "type SettingsServerText 127.0.0.1:9", "type SettingsUsernameText medico2", "tap SettingsAccountEsciToggle",
-                "menu action_accept", "menu action_settings");
+                "menu action_accept", "menu action_settings", "back", "back");
 
             Assert.Contains("SettingsServerText: [" + new Uri(_cloud.Url).Authority + "]", s[1]);
             Assert.Contains("SettingsUsernameText: [medico]", s[1]);
@@ -182,6 +182,8 @@ namespace cyriLia.Certificati.Tests
             Assert.Contains("SettingsServerText: [127.0.0.1:9]", s[8]);
             Assert.DoesNotContain("Credenziali SAC", s[8]);
             Assert.DoesNotContain("Account cyriLia", s[8]);
+            // Nothing of the session stays behind the welcome page.
+            Assert.Contains("(no activity left: the app is closed)", s[10]);
             var prefs = XDocument.Load(Directory.GetFiles(Path.Combine(_data, "shared_prefs")).Single());
             Assert.Contains(prefs.Root.Elements(), e => (string)e.Attribute("name") == Constants.Settings.MEFUsername && e.Value == "medico2");
         }

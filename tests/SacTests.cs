@@ -203,6 +203,10 @@ namespace cyriLia.Certificati.Tests
             var cancelled = new SicknessNoteManager().ReadByProtocolId(protocol);
             Assert.True(cancelled.Deleted);
             Assert.False(string.IsNullOrEmpty(cancelled.DeleteId));
+            // The device's view, listed before the cancel, shows it cancelled too.
+            vm.CurrentView = SicknessNoteSentViewModel.SentViewType.FromDevice;
+            vm.LoadAsync();
+            await Until(() => vm.SicknessNotes.FirstOrDefault()?.Annullato == true);
 
             // A second cancellation of the same protocol is refused by SAC.
             var again = Assert.Throws<SACException>(() => new SicknessNoteManager().RequestCancel(protocol, _patient, "120", "201", out _, out _));

@@ -71,6 +71,9 @@ namespace cyriLia.Certificati.Droid
             }
 
             Activity activity = CurrentActivity;
+            // The welcome page starts over: nothing of the session before it stays behind it.
+            if (identifier == Pages.Identifiers.Welcome)
+                Kill();
             intent = new Intent(activity, activities[identifier]);
             intent.PutExtra("PageIdentifier", Keep(arguments ?? new Dictionary<string, object>()));
 

@@ -155,6 +155,7 @@ namespace cyriLia.Certificati.Core.ViewModels
             }
 
             LoadingMessage = "verifica nuovi pazienti";
+            HasError = false;
             IsLoading = true;
             Task.Factory.
                 StartNew(() => { this.InternalLoad(refresh); }, CancellationToken.None, TaskCreationOptions.DenyChildAttach, TaskScheduler.Default).

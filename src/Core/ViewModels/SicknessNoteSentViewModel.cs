@@ -133,6 +133,9 @@ namespace cyriLia.Certificati.Core.ViewModels
             if (IsLoading == true)
                 return;
 
+            // A send or a cancel changes the lists of both views.
+            if (forceReload)
+                _cache.Clear();
             if (!forceReload && _cache.ContainsKey(CurrentView))
             {
                 SicknessNotes = new ObservableCollection<SicknessNoteItemViewData>(_cache[CurrentView]);
