@@ -1,5 +1,5 @@
-// The cloud jobs against the cloud stand-in started in-process: activation (job 3) and the patient
-// list sync with its monitoring report and token revocation (job 7).
+// The cloud jobs against the cloud stand-in started in-process: activation and the patient list
+// sync with its monitoring report and token revocation.
 using CloudServer;
 using cyriLia.Certificati.Core;
 using cyriLia.Certificati.Core.Business;

@@ -1,4 +1,4 @@
-// The screens through the device program as a user drives it (issue 4): the cloud and SAC stand-ins run in
+// The screens through the device program as a user drives it: the cloud and SAC stand-ins run in
 // process, the device runs as its own process from the app's start on a data folder, a script on its
 // standard input; the tests read what each command left on the screen. Only what the activities add to
 // their view models is checked here.

@@ -1,6 +1,6 @@
 // The SAC jobs against the SAC and cloud stand-ins started in-process: a new certificate sent to
-// SAC, stored and posted to the cloud (job 10), kept when it can't be sent, the cloud queue, and
-// the sent certificates from the device and from SAC with their cancellation (job 12).
+// SAC, stored and posted to the cloud, kept when it can't be sent, the cloud queue, and
+// the sent certificates from the device and from SAC with their cancellation.
 using CloudServer;
 using cyriLia.Certificati.Code.Data;
 using cyriLia.Certificati.Core;
