@@ -24,7 +24,7 @@ namespace cyriLia.Certificati.Droid
         /// <summary>
         /// La pagina NewCertificate (CertificateActivity) si chiude quando torna la pagina SendMEF.
         /// </summary>
-        const int SendMEFRequest = 3;
+        internal const int SendMEFRequest = 3;
 
         static readonly Dictionary<string, Type> activities = new Dictionary<string, Type>
         {

@@ -53,7 +53,7 @@ namespace cyriLia.Certificati.Droid
             // Captured by the handler below, so repeated revocation messages in this process act
             // only once.
             bool alreadyInit = false;
-            Core.MessagingCenter.Subscribe<Core.Client.NvcClient>(this, "Access token revocato", (client) =>
+            Core.MessagingCenter.Subscribe<Core.Client.NvcClient>(this, Core.Client.NvcClient.AccessTokenRevokedMessage, (client) =>
             {
                 if (!alreadyInit)
                 {

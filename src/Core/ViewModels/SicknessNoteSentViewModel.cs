@@ -181,7 +181,7 @@ namespace cyriLia.Certificati.Core.ViewModels
                 .GetService<IDialogService>()
                 .Ask("", "Vuoi procedere con l'annullamento del certificato selezionato?", "si, annulla", "no, non annullare")
                 .ConfigureAwait(true);
-            if (result == 0)
+            if (result == MessagingResult.Button2)
                 return;
 
             _cancel_ProtocolId = SelectedSicknessNote.ProtocolId;
@@ -210,7 +210,7 @@ namespace cyriLia.Certificati.Core.ViewModels
                     var result = await ApplicationController.Current.GetService<IDialogService>()
                         .Ask(string.Empty, "E' presente un certificato non inviato. Continuare la compilazione?", "No", "Si")
                         .ConfigureAwait(true);
-                    if (result == 0)
+                    if (result == MessagingResult.Button2)
                     {
                         arguments.Add(Pages.Arguments.SicknessNote, lastCert);
                     }

@@ -43,7 +43,7 @@ namespace cyriLia.Certificati.Droid.Activities
                 if (ViewModel.IsValidationFailed)
                 {
                     ViewModel.ErrorMessage = ViewModel.ValidationMessage;
-                    this.ShowDialog(2);
+                    this.ShowDialog(ShowError);
                 }
             });
             RegisterObserver(vm => vm.Asl, () => ULSSBlock.ValueText = ViewModel.Asl.DescrizioneAsl);

@@ -205,7 +205,7 @@ namespace cyriLia.Certificati.Droid.Activities
             void RilasciatoIl_Click(object sender, EventArgs e)
             {
                 var dateDialog = new DatePickerDialog(this, (s, args) => {
-                    ReleaseDateBlock.ValueText = args.Date.ToString("dd/MM/yyyy");
+                    ReleaseDateBlock.ValueText = args.Date.ToString(Constants.DisplayDateTimeFormat);
                 }, DateTime.Now.Year, DateTime.Now.Month - 1, DateTime.Now.Day);
 
                 dateDialog.Show();
@@ -214,7 +214,7 @@ namespace cyriLia.Certificati.Droid.Activities
             void AmmalatoDal_Click(object sender, EventArgs e)
             {
                 var dateDialog = new DatePickerDialog(this, (s, args) => {
-                    StartDateBlock.ValueText = args.Date.ToString("dd/MM/yyyy");
+                    StartDateBlock.ValueText = args.Date.ToString(Constants.DisplayDateTimeFormat);
                 }, DateTime.Now.Year, DateTime.Now.Month - 1, DateTime.Now.Day);
 
                 dateDialog.Show();
@@ -348,7 +348,7 @@ namespace cyriLia.Certificati.Droid.Activities
             {
                 base.OnActivityResult(requestCode, resultCode, data);
 
-                if (requestCode == 3)
+                if (requestCode == AndroidApplicationWorkflow.SendMEFRequest)
                 {
                     Finish();
                 }
@@ -373,7 +373,7 @@ namespace cyriLia.Certificati.Droid.Activities
                 if (item.ItemId == Resource.Id.action_send)
                 {
                     InputMethodManager keyboard = this.ApplicationContext.GetSystemService(Android.Content.Context.InputMethodService) as InputMethodManager;
-                    keyboard.HideSoftInputFromWindow(DiagnosisEditView.WindowToken, 0);
+                    keyboard.HideSoftInputFromWindow(DiagnosisEditView.WindowToken, HideSoftInputFlags.None);
 
                     ViewModel.SendAsync();
                 }

@@ -156,7 +156,7 @@ namespace cyriLia.Certificati.Droid.Activities
 					search.RequestFocus ();
 
 					var inputManager = (InputMethodManager)GetSystemService (Android.Content.Context.InputMethodService);
-					inputManager.ToggleSoftInputFromWindow (search.ApplicationWindowToken, ShowSoftInputFlags.Forced, 0);
+					inputManager.ToggleSoftInputFromWindow (search.ApplicationWindowToken, ShowSoftInputFlags.Forced, HideSoftInputFlags.None);
 				};
 
 				searchResult.ItemClick += (object sender, AdapterView.ItemClickEventArgs e) => {
