@@ -9,12 +9,11 @@ using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
 
-#nullable disable
 namespace cyriLia.Certificati.Core
 {
   public class MonitorClient
   {
-    public static Task SendAsync(MonitorInfo monitorInfo) => Task.Run(() => MonitorClient.Send(monitorInfo));
+    public static Task SendAsync(MonitorInfo monitorInfo) => Task.Run(() => Send(monitorInfo));
 
     public static void Send(MonitorInfo monitorInfo)
     {
@@ -30,14 +29,14 @@ namespace cyriLia.Certificati.Core
         string osArchitecture = service.OSArchitecture;
         string practitionerId = monitorInfo.Practitioner.GetFullPractitionerId();
         SQLiteConnection connection = ConnectionProvider.Get(Databases.AppData);
-        int patientCount = connection.Table<cyriLia.Certificati.Core.Model.Patient>().Count();
-        DateTime lastPatientDate = connection.Table<cyriLia.Certificati.Core.Model.Patient>().OrderByDescending(p => p.LastPublishedDate).Take(1).ToList().Select(p => p.LastPublishedDate).FirstOrDefault(() => DateTime.MinValue);
+        int patientCount = connection.Table<Patient>().Count();
+        DateTime lastPatientDate = connection.Table<Patient>().OrderByDescending(p => p.LastPublishedDate).Take(1).ToList().Select(p => p.LastPublishedDate).FirstOrDefault(() => DateTime.MinValue);
         int patientRecordCount = connection.Table<PatientRecord>().Count();
         DateTime lastPatientRecordDate = connection.Table<PatientRecord>().OrderByDescending(p => p.LastPublishedDate).Take(1).ToList().Select(p => p.LastPublishedDate).FirstOrDefault(() => DateTime.MinValue);
         int patientExemptionCount = connection.Table<PatientExemption>().Count();
         DateTime lastPatientExemptionDate = connection.Table<PatientExemption>().OrderByDescending(p => p.LastPublishedDate).Take(1).ToList().Select(p => p.LastPublishedDate).FirstOrDefault(() => DateTime.MinValue);
-        int practitionerCount = connection.Table<cyriLia.Certificati.Core.Model.Practitioner>().Count();
-        DateTime lastPractitionerDate = connection.Table<cyriLia.Certificati.Core.Model.Practitioner>().OrderByDescending(p => p.LastPublishedDate).Take(1).ToList().Select(p => p.LastPublishedDate).FirstOrDefault(() => DateTime.MinValue);
+        int practitionerCount = connection.Table<Practitioner>().Count();
+        DateTime lastPractitionerDate = connection.Table<Practitioner>().OrderByDescending(p => p.LastPublishedDate).Take(1).ToList().Select(p => p.LastPublishedDate).FirstOrDefault(() => DateTime.MinValue);
         connection = ConnectionProvider.Get(Databases.ClinicalRecords);
         int sicknessNoteCount = connection.Table<SicknessNoteRete>().Count();
         DateTime lastSicknessNoteDate = connection.Table<SicknessNoteRete>().OrderByDescending(p => p.LastPublishedDate).Take(1).ToList().Select(p => p.LastPublishedDate).FirstOrDefault(() => DateTime.MinValue);

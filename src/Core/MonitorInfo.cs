@@ -1,7 +1,6 @@
 using cyriLia.Certificati.Core.Model;
 using System;
 
-#nullable disable
 namespace cyriLia.Certificati.Core
 {
   public class MonitorInfo
@@ -24,6 +23,6 @@ namespace cyriLia.Certificati.Core
 
     public int Created { get; set; }
 
-    public cyriLia.Certificati.Core.Model.Practitioner Practitioner { get; set; }
+    public Practitioner Practitioner { get; set; }
   }
 }

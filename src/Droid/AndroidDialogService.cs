@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Android.App;
-using Android.Content;
 
 namespace cyriLia.Certificati.Droid
 {
@@ -10,8 +9,7 @@ namespace cyriLia.Certificati.Droid
 
 		public Task<MessagingResult> Ask (string title, string message, string button1, string button2)
 		{
-			IApplicationWorkflow applicationWorkflow = ApplicationController.Current.GetService<IApplicationWorkflow> ();
-			AndroidApplicationWorkflow workflow = applicationWorkflow as AndroidApplicationWorkflow;
+			AndroidApplicationWorkflow workflow = ApplicationController.Current.GetService<IApplicationWorkflow> () as AndroidApplicationWorkflow;
 
 			if (string.IsNullOrEmpty (message)) {
 				message = title;
@@ -21,7 +19,7 @@ namespace cyriLia.Certificati.Droid
 			var tcs = new TaskCompletionSource<MessagingResult> ();
 			ApplicationController.Current.GetService<IDispatcherService> ().Dispatch (
 				() => {
-					new AlertDialog.Builder ((Context)workflow.CurrentActivity)
+					new AlertDialog.Builder (workflow.CurrentActivity)
 					.SetTitle (title)
 					.SetMessage (message)
 					.SetCancelable (false)
@@ -40,13 +38,12 @@ namespace cyriLia.Certificati.Droid
 
 		public Task<MessagingResult> Inform(string title, string message, string buttonText)
 		{
-			IApplicationWorkflow applicationWorkflow = ApplicationController.Current.GetService<IApplicationWorkflow>();
-			AndroidApplicationWorkflow workflow = applicationWorkflow as AndroidApplicationWorkflow;
+			AndroidApplicationWorkflow workflow = ApplicationController.Current.GetService<IApplicationWorkflow>() as AndroidApplicationWorkflow;
 
 			var tcs = new TaskCompletionSource<MessagingResult>();
 			ApplicationController.Current.GetService<IDispatcherService>().Dispatch(
 				() => {
-					new AlertDialog.Builder((Context)workflow.CurrentActivity)
+					new AlertDialog.Builder(workflow.CurrentActivity)
 					.SetTitle(title)
 					.SetMessage(message)
 					.SetCancelable(false)

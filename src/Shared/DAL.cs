@@ -36,9 +36,7 @@ namespace cyriLia.Certificati.Shared
 			if (settingsItem == null || string.IsNullOrEmpty(settingsItem.Value))
 				return DateTime.MinValue;
 			
-			var value = XmlConvert.ToDateTime (settingsItem.Value, XmlDateTimeSerializationMode.Local);
-
-			return value;
+			return XmlConvert.ToDateTime (settingsItem.Value, XmlDateTimeSerializationMode.Local);
 		}
 
 		public static void SetLastPublishedDateForDeleted (string lastDeleteDate)

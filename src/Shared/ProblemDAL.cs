@@ -13,9 +13,7 @@ namespace cyriLia.Certificati.Shared
 			var conn = ConnectionProvider.Get(Databases.Base);
 
 			var pattern = "%" + searchText + "%";
-			var problemsFiltered = conn.Query<Problem>("SELECT * FROM CIM WHERE Description LIKE ? OR Code LIKE ?", pattern, pattern);
-
-			return problemsFiltered;
+			return conn.Query<Problem>("SELECT * FROM CIM WHERE Description LIKE ? OR Code LIKE ?", pattern, pattern);
 		}
 	}
 }

@@ -28,9 +28,8 @@ namespace cyriLia.Certificati.Code.Data
 					}
 					else
 					{
-						var connString = GetDatabasePath (database);
 						conn = new SQLiteConnection (
-							connString, 
+							GetDatabasePath (database), 
 							SQLiteOpenFlags.ReadOnly | SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.SharedCache,
 							true);
 					}

@@ -90,8 +90,7 @@ namespace cyriLia.Certificati.Core.Model
 					try
 					{
 						var strDate = this.GetDateFromTaxCode(this.TaxCode);
-						var dobDate = DateTime.ParseExact(strDate, "yyyy-MM-dd", null);
-						this.DateOfBirth = dobDate;
+						this.DateOfBirth = DateTime.ParseExact(strDate, "yyyy-MM-dd", null);
 					}
 					catch { }
 				}

@@ -4,7 +4,6 @@ using cyriLia.Certificati.Shared;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -101,10 +100,7 @@ namespace cyriLia.Certificati.Core.ViewModels
         {
             if (refresh || _syncService.MustSync())
             {
-                var w = new Stopwatch();
-                w.Start();
                 _syncService.SyncAll();
-                w.Stop();
             }
         }
 

@@ -251,12 +251,12 @@ namespace cyriLia.Certificati.Core.ViewModels
             {
                 ErrorMessage = "";
 
-                var manager = new cyriLia.Certificati.Core.Business.SicknessNoteManager();
+                var manager = new SicknessNoteManager();
                 var temp = manager.ReadByProtocolId(SelectedSicknessNote.ProtocolId);
 
                 if (temp == null)
                 {
-                    temp = new cyriLia.Certificati.Core.Model.SicknessNoteRete()
+                    temp = new SicknessNoteRete()
                     {
                         ReleaseDate = SelectedSicknessNote.DataRilascio,
                         StartDate = SelectedSicknessNote.DataInizio,
@@ -285,7 +285,7 @@ namespace cyriLia.Certificati.Core.ViewModels
             var temp = manager.ReadByProtocolId(SelectedSicknessNote.ProtocolId);
             if (temp == null)
             {
-                temp = new cyriLia.Certificati.Core.Model.SicknessNoteRete()
+                temp = new SicknessNoteRete()
                 {
                     ReleaseDate = SelectedSicknessNote.DataRilascio,
                     StartDate = SelectedSicknessNote.DataInizio,
@@ -328,7 +328,7 @@ namespace cyriLia.Certificati.Core.ViewModels
                 throw new Exception("Non è possibile inviare il certificato a causa dell'assenza di connettività. Riprovare più tardi.");
             }
 
-            var manager = new cyriLia.Certificati.Core.Business.SicknessNoteManager();
+            var manager = new SicknessNoteManager();
             return manager
                        .MEFSentByPatient(Patient, Practitioner.RegionCode, Practitioner.AslCode)
                        .Select(c => new SicknessNoteItemViewData()
@@ -348,7 +348,7 @@ namespace cyriLia.Certificati.Core.ViewModels
 
         private ObservableCollection<SicknessNoteItemViewData> InternalLoadFromDevice()
         {
-            var manager = new cyriLia.Certificati.Core.Business.SicknessNoteManager();
+            var manager = new SicknessNoteManager();
 
             return manager
                         .DeviceSentByPatient(Patient, Practitioner.RegionCode, Practitioner.AslCode)

@@ -212,12 +212,12 @@ namespace cyriLia.Certificati.Droid.Activities
 
         public T GetNavigationArgument<T>(string name)
         {
-            return (T)ApplicationController.Current.GetArgument<T>(Intent.GetStringExtra("PageIdentifier"), name);
+            return ApplicationController.Current.GetArgument<T>(Intent.GetStringExtra("PageIdentifier"), name);
         }
 
         public T GetNavigationReturnArgument<T>(Intent returningIntent, string name)
         {
-            return (T)ApplicationController.Current.GetArgument<T>(returningIntent.GetStringExtra("ReturnArgumentIdentifier"), name);
+            return ApplicationController.Current.GetArgument<T>(returningIntent.GetStringExtra("ReturnArgumentIdentifier"), name);
         }
 
         protected void RegisterObserver(string propertyName, Action executor)
@@ -245,16 +245,15 @@ namespace cyriLia.Certificati.Droid.Activities
 
         public void RegisterObserver<TModel>(Expression<Func<TModel, object>> property, Action executor)
         {
-            var lambda = property as LambdaExpression;
             MemberExpression memberExpression;
-            if (lambda.Body is UnaryExpression)
+            if (property.Body is UnaryExpression)
             {
-                var unaryExpression = lambda.Body as UnaryExpression;
+                var unaryExpression = property.Body as UnaryExpression;
                 memberExpression = unaryExpression.Operand as MemberExpression;
             }
             else
             {
-                memberExpression = lambda.Body as MemberExpression;
+                memberExpression = property.Body as MemberExpression;
             }
             if (memberExpression.Member is System.Reflection.PropertyInfo)
             {

@@ -88,7 +88,7 @@ namespace cyriLia.Certificati.Droid.Activities
             RegisterObserver(vm => vm.EndDate, delegate {
                         EndDateBlock.ValueText = ViewModel.EndDate.ToString(Constants.DisplayDateTimeFormat);
                     });
-            RegisterObserver(vm => vm.TypeNote, (Action)ViewModel_TypeNote);
+            RegisterObserver(vm => vm.TypeNote, ViewModel_TypeNote);
             RegisterObserver(vm => vm.GiornataLavorata, delegate {
                        WorkdayBlock.ValueText = ViewModel.GiornataLavorata.ToString();
                    });
