@@ -177,8 +177,8 @@ namespace cyriLia.Certificati.Core
 				// With Local mode, a Utc value is converted first and an Unspecified one is taken
 				// as local. Parse then reads the string back as local time, so the output shows
 				// the local calendar day.
-				var audibleDate = DateTime.Parse(XmlConvert.ToString(dateTime, XmlDateTimeSerializationMode.Local));
-				return audibleDate.ToString(Constants.DisplayDateTimeFormat);
+				var localDate = DateTime.Parse(XmlConvert.ToString(dateTime, XmlDateTimeSerializationMode.Local));
+				return localDate.ToString(Constants.DisplayDateTimeFormat);
 			}
 			catch { }
 			// Reached only when the round trip throws: any non-midnight hour is pushed to the next

@@ -12,13 +12,13 @@ namespace cyriLia.Certificati.Code.Data
 {
 	public class ConnectionProvider
 	{
-		static object connState = new object ();
+		static object poolLock = new object ();
 		
 		static IDictionary<string, SQLiteConnection> _connectionPool = new Dictionary<string, SQLiteConnection>();
 
 		public static SQLiteConnection Get (string database)
 		{
-			lock (connState) {
+			lock (poolLock) {
 				if (!_connectionPool.ContainsKey (database))
 				{
 					SQLiteConnection conn;

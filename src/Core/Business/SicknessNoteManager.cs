@@ -22,7 +22,7 @@ namespace cyriLia.Certificati.Core.Business
             IDeviceInfo deviceInfo = ApplicationController.Current.GetService<IDeviceInfo>();
             string deviceId = deviceInfo.DeviceId;
             string archiveId = deviceInfo.ArchiveId;
-            string encryptionKeyBase64 = "Inviato da Android";
+            string noteText = "Inviato da Android";
 
             string residence = @"<n n=""Residence"">
 <n n=""City"">
@@ -150,7 +150,7 @@ namespace cyriLia.Certificati.Core.Business
     <c n=""Workday"" cs=""urn:rete.valvivex.it:workday:status"" c=""" + (sicknessNote.Worked ? "Completed" : "NotCompleted") + @""" />
     <c n=""Facilities"" cs=""urn:rete.valvivex.it:facilities:type"" c=""" + AdaptIncentives(sicknessNote.Incentives) + @""" />
     <n n=""Note"">
-      <v xsi:type=""xs:string"">" + encryptionKeyBase64 + @"</v>
+      <v xsi:type=""xs:string"">" + noteText + @"</v>
     </n>
     <c n=""Code"" cs=""urn:rete.valvivex.it:sac:protocolNumber"" c=""{18}"" />
     <n n=""SacResponse"">
@@ -291,15 +291,15 @@ namespace cyriLia.Certificati.Core.Business
             try {
                 DateTime minDate = DateTime.Now.AddDays(-15);
                 Dictionary<string, Patient> patients = new Dictionary<string, Patient>();
-                foreach (SicknessNoteRete i in ConnectionProvider.Get(Databases.ClinicalRecords).Table<SicknessNoteRete>().Where(n => n.Sent == false && n.ProtocolId != null && n.Deleted == false && n.LastPublishedDate > minDate))
+                foreach (SicknessNoteRete note in ConnectionProvider.Get(Databases.ClinicalRecords).Table<SicknessNoteRete>().Where(n => n.Sent == false && n.ProtocolId != null && n.Deleted == false && n.LastPublishedDate > minDate))
                 {
                     try
                     {
-                        if (!patients.ContainsKey(i.PatientRecord)) {
-                            Patient paziente = ConnectionProvider.Get(Databases.AppData).Query<Patient>("SELECT Patient.*, PatientRecord.Id AS 'RecordId' FROM Patient INNER JOIN PatientRecord ON Patient.Id = PatientRecord.PatientId WHERE PatientRecord.Id = ?", i.PatientRecord).FirstOrDefault();
-                            patients.Add(i.PatientRecord, paziente);
+                        if (!patients.ContainsKey(note.PatientRecord)) {
+                            Patient paziente = ConnectionProvider.Get(Databases.AppData).Query<Patient>("SELECT Patient.*, PatientRecord.Id AS 'RecordId' FROM Patient INNER JOIN PatientRecord ON Patient.Id = PatientRecord.PatientId WHERE PatientRecord.Id = ?", note.PatientRecord).FirstOrDefault();
+                            patients.Add(note.PatientRecord, paziente);
                         }
-                        SendToCloud(i, patients[i.PatientRecord]);
+                        SendToCloud(note, patients[note.PatientRecord]);
                     }
                     catch (Exception exc) {
                         MessagingCenter.Send<object, Exception>(this, Messages.ExceptionOccurred, exc);

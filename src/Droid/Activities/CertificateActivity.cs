@@ -235,7 +235,7 @@ namespace cyriLia.Certificati.Droid.Activities
                 string selected;
                 string[] values = null;
 
-                string selectedI;
+                string selectedIncentive;
                 string[] incentives = null;
 
                 SearchView search;
@@ -322,13 +322,13 @@ namespace cyriLia.Certificati.Droid.Activities
 
                             b = GetDialogBuilder("Tipo di agevolazione");
 
-                            selectedI = IncentivesBlock.ValueText;
+                            selectedIncentive = IncentivesBlock.ValueText;
 
-                            b.SetSingleChoiceItems(incentives, Array.IndexOf(incentives, selectedI), (s, args) =>
-                                selectedI = incentives[args.Which]);
+                            b.SetSingleChoiceItems(incentives, Array.IndexOf(incentives, selectedIncentive), (s, args) =>
+                                selectedIncentive = incentives[args.Which]);
 
                             b.SetPositiveButton("Imposta", (s, args) =>
-                                IncentivesBlock.ValueText = selectedI);
+                                IncentivesBlock.ValueText = selectedIncentive);
 
                             b.SetNegativeButton("Annulla", (s, args) => { });
 
