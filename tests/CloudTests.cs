@@ -115,7 +115,7 @@ namespace cyriLia.Certificati.Tests
         {
             await Activate("mrossi", "Medico2024!");
             var revoked = 0;
-            MessagingCenter.Subscribe<Core.Client.NvcClient>(this, "Access token revocato", _ => Interlocked.Increment(ref revoked));
+            MessagingCenter.Subscribe<Core.Client.NvcClient>(this, Core.Client.NvcClient.AccessTokenRevokedMessage, _ => Interlocked.Increment(ref revoked));
             _cloud.RevokeTokens();
 
             Assert.Throws<AccessRevokedException>(() => new SyncService().SyncAll());

@@ -40,11 +40,11 @@ namespace cyriLia.Certificati.Tests
         {
             var app = TestApp.Start(a => a.AppSettings.Set(Constants.Settings.UsageRights, "accepted"));
             var welcome = new WelcomeViewModel();
-            OAuth1Authenticator login = null;
-            welcome.StartActivation(authenticator => login = authenticator);
+            OAuth1Authenticator authenticator = null;
+            welcome.StartActivation(a => authenticator = a);
             Assert.True(welcome.IsLoading);
 
-            login.OnCancelled();
+            authenticator.OnCancelled();
 
             Assert.True(welcome.HasError);
             Assert.False(welcome.IsLoading);

@@ -193,7 +193,7 @@ namespace CloudServer
                 var path = request.Url.AbsolutePath.Trim('/');
                 var raw = request.RawUrl ?? "";
                 var query = ParseForm(raw.Contains('?') ? raw[(raw.IndexOf('?') + 1)..] : "");
-                var body = "";
+                string body;
                 using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
                     body = reader.ReadToEnd();
                 var form = (request.ContentType ?? "").StartsWith("application/x-www-form-urlencoded") ? ParseForm(body) : new Dictionary<string, string>();

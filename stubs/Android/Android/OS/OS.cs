@@ -54,7 +54,7 @@ namespace Android.OS
         internal long? NextDueIn()
         {
             lock (_queue)
-                return _queue.Count == 0 ? (long?)null : Math.Max(0, _queue[0].due - Environment.TickCount64);
+                return _queue.Count == 0 ? null : Math.Max(0, _queue[0].due - Environment.TickCount64);
         }
 
         /// <summary>Runs the next message due within waitMillis; false when none came. An exception in a
